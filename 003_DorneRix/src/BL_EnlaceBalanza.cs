@@ -41,7 +41,7 @@ namespace DorneRix
         {
             foreach (FileInfo fileDirIn in _dirFilesIn.GetFiles())
             {
-                File.Delete(_dirFilesIn.ToString() + @"\" + fileDirIn.ToString());
+                File.Delete(_dirFilesIn.ToString() + @"\" + fileDirIn.Name);
             }
         }
 
@@ -49,7 +49,7 @@ namespace DorneRix
         {
             foreach (FileInfo fileDirOut in _dirFilesOut.GetFiles())
             {
-                File.Delete(_dirFilesOut.ToString() + @"\" + fileDirOut.ToString());
+                File.Delete(_dirFilesOut.ToString() + @"\" + fileDirOut.Name);
             }
         }
 

@@ -647,8 +647,8 @@ namespace DorneRix
                 // step fails the text cannot be printed again. The bitmap is always written as
                 // Doc.bmp in the same folder.
                 File.Delete(Fichero);
-                Impresion.Save(Path.GetDirectoryName(Fichero) + "\\" + "Doc.bmp");
-                return ImprimirBitmap(Path.GetDirectoryName(Fichero) + "\\" + "Doc.bmp", 0);
+                Impresion.Save(Path.Combine(Path.GetDirectoryName(Fichero), "Doc.bmp"));
+                return ImprimirBitmap(Path.Combine(Path.GetDirectoryName(Fichero), "Doc.bmp"), 0);
             }
             catch (Exception ex)
             {
