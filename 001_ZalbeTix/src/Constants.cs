@@ -1,10 +1,11 @@
+using System;
 using System.Collections.Generic;
 
 namespace ZalbeTix
 {
     public static class Constants
     {
-        public static string urlApiv3 = "https://apiv3.example/";
+        public static string urlApiv3 = Environment.GetEnvironmentVariable("URL_APIV3") ?? "https://apiv3.example/";
         
         public static string nomCarpetaTempJalrotor = "JalroTor";
         public static string nomCarpetaManagerJalrotor = "JalroTor";

@@ -1,4 +1,5 @@
 using System;
+using BridaRel;
 using System.Collections;
 using System.IO;
 using System.Net;

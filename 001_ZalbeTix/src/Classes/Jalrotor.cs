@@ -1,4 +1,5 @@
 using System;
+using BridaRel;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;

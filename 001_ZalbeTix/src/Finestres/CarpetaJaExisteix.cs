@@ -1,4 +1,5 @@
 using System;
+using BridaRel;
 using System.Windows.Forms;
 
 namespace ZalbeTix.Finestres

@@ -1,4 +1,5 @@
 using System;
+using BridaRel;
 using ZalbeTix.Utils;
 using ZalbeTix.Classes;
 
