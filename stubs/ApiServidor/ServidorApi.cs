@@ -188,10 +188,13 @@ namespace ApiServidor
             }
             string ruta = RutaFisica(carpetaUsuari, desti);
 
-            long ocupat = Directory.Exists(carpetaUsuari) ? Directory.GetFiles(carpetaUsuari, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length) : 0;
             // The quota setting: the bytes a user may hold, in quota.txt in the data folder.
             string quota = Path.Combine(carpetaDades, "quota.txt");
-            if (File.Exists(quota) && ocupat + contingut.Length > long.Parse(File.ReadAllText(quota))) return "-2";
+            if (File.Exists(quota))
+            {
+                long ocupat = Directory.Exists(carpetaUsuari) ? Directory.GetFiles(carpetaUsuari, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length) : 0;
+                if (ocupat + contingut.Length > long.Parse(File.ReadAllText(quota))) return "-2";
+            }
 
             if (peticio.Capcalera("accio") == "conservar")
             {

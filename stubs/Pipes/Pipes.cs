@@ -24,6 +24,8 @@ namespace PipeServer
 
         public void Start()
         {
+            // A program that ended without closing its pipe leaves the socket file behind.
+            File.Delete(Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + PipeClient.Client.NomPipe(PipeName)));
             new Thread(Escoltar) { IsBackground = true }.Start();
         }
 
@@ -31,17 +33,7 @@ namespace PipeServer
         {
             while (true)
             {
-                NamedPipeServerStream pipe;
-                try
-                {
-                    pipe = Crear();
-                }
-                catch (IOException)
-                {
-                    // A program that ended without closing its pipe leaves the socket file behind.
-                    File.Delete(Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + PipeClient.Client.NomPipe(PipeName)));
-                    pipe = Crear();
-                }
+                NamedPipeServerStream pipe = new NamedPipeServerStream(PipeClient.Client.NomPipe(PipeName), PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
                 pipe.WaitForConnection();
                 Client client = new Client { escriptor = new StreamWriter(pipe) { AutoFlush = true } };
                 lock (clients) clients.Add(client);
@@ -55,11 +47,6 @@ namespace PipeServer
                     lock (clients) clients.Remove(client);
                 }) { IsBackground = true }.Start();
             }
-        }
-
-        private NamedPipeServerStream Crear()
-        {
-            return new NamedPipeServerStream(PipeClient.Client.NomPipe(PipeName), PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
         }
 
         public void SendMessage(string message)

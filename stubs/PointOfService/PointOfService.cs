@@ -13,9 +13,9 @@ using System.Threading;
 
 namespace Microsoft.PointOfService
 {
-    public enum DeviceCompatibilities { Opos, OposAndCompatibilityLevel1 }
-    public enum PrinterStation { None, Journal, Receipt, Slip }
-    public enum PrinterMarkFeeds { ToTakeUp, ToCutter, ToCurrentTop, ToNextTop }
+    public enum DeviceCompatibilities { OposAndCompatibilityLevel1 }
+    public enum PrinterStation { Receipt }
+    public enum PrinterMarkFeeds { ToTakeUp }
 
     public class DeviceInfo
     {

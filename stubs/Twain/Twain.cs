@@ -13,7 +13,7 @@ namespace Saraff.Twain
     public class Twain32
     {
         [Flags]
-        public enum TwainStateFlag { DSMOpen = 1, DSOpen = 2, DSEnabled = 4 }
+        public enum TwainStateFlag { DSMOpen = 1, DSOpen = 2 }
 
         public class TwainStateEventArgs : EventArgs
         {
