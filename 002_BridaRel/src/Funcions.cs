@@ -338,7 +338,7 @@ namespace BridaRel
 
         public static void arrancarSync()
         {
-            string pipePath = "\"" + Constants.rutaManager + Path.DirectorySeparatorChar + "BridaRel Sync.exe" + "\"";
+            string pipePath = Constants.rutaManager + Path.DirectorySeparatorChar + "BridaRel Sync.exe";
             Process.Start(pipePath);
             Constants.connectatPipe = true;
         }

@@ -5,6 +5,8 @@ using System.IO;
 using System.Net;
 using System.Windows.Forms;
 using System.Text;
+using ZalbeTix;
+using ZalbeTix.Finestres;
 
 namespace BridaRel
 {

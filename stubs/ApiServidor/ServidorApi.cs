@@ -1,16 +1,20 @@
 // Stand-in for the file server behind Constants.urlApiv3, which cannot be had: a small HTTP/1.1
 // server on 127.0.0.1 that keeps each user's files under <data folder>/<u>/. URLs have the form
-// <base>/<plugin>/<method>&u=..&ps=..; paths and names travel in Base64.
+// <base>/<plugin>/<method>&u=..&ps=..; paths and names travel in Base64. Sign-in (validar) checks
+// usuaris.txt in the data folder, one "user password" a line; the update methods serve versio.txt
+// and versio.zip from the data folder; settings go to config_<u>.json and exceptions to excepcions.log.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web.Script.Serialization;
 
 namespace ApiServidor
 {
@@ -103,7 +107,7 @@ namespace ApiServidor
                         Dictionary<string, string> parametres = parts.Skip(1).Where(p => p.Contains("="))
                             .ToDictionary(p => p.Substring(0, p.IndexOf('=')), p => Uri.UnescapeDataString(p.Substring(p.IndexOf('=') + 1)));
                         string usuari = parametres.ContainsKey("u") ? parametres["u"] : "";
-                        resposta = Encoding.UTF8.GetBytes(Executar(parts[0], parametres, Path.Combine(carpetaDades, usuari), peticio));
+                        resposta = Executar(parts[0], parametres, Path.Combine(carpetaDades, usuari), peticio);
                     }
                     catch (Exception e)
                     {
@@ -117,18 +121,93 @@ namespace ApiServidor
             }
         }
 
-        private string Executar(string metode, Dictionary<string, string> parametres, string carpetaUsuari, Peticio peticio)
+        private byte[] Executar(string metode, Dictionary<string, string> parametres, string carpetaUsuari, Peticio peticio)
         {
+            string text;
             switch (metode)
             {
                 case "icgdesk.acces/obtenirInfoFitxer":
-                    return InfoFitxer(RutaFisica(carpetaUsuari, Decodificar(parametres["r"])));
+                    text = InfoFitxer(RutaFisica(carpetaUsuari, Decodificar(parametres["r"])));
+                    break;
                 case "icgdesk.acces/obtenirNomNouFitxerCarpeta":
-                    return Path.GetFileName(NomLliure(RutaFisica(carpetaUsuari, Decodificar(parametres["r"]) + "/" + Decodificar(parametres["nom"]))));
+                    text = Path.GetFileName(NomLliure(RutaFisica(carpetaUsuari, Decodificar(parametres["r"]) + "/" + Decodificar(parametres["nom"]))));
+                    break;
                 case "icgdesk.acces/pujar":
-                    return Pujar(parametres, carpetaUsuari, peticio);
+                    text = Pujar(parametres, carpetaUsuari, peticio);
+                    break;
+                case "icgdesk.acces/descarregar":
+                    // A folder comes as a zip; &ract names the folder when &r carries the zip's name.
+                    string ruta = RutaFisica(carpetaUsuari, Decodificar(parametres.ContainsKey("ract") ? parametres["ract"] : parametres["r"]));
+                    if (File.Exists(ruta)) return File.ReadAllBytes(ruta);
+                    string zip = Path.GetTempFileName();
+                    File.Delete(zip);
+                    ZipFile.CreateFromDirectory(ruta, zip);
+                    byte[] contingut = File.ReadAllBytes(zip);
+                    File.Delete(zip);
+                    return contingut;
+                case "nucli.auth/validar":
+                    text = Validar(Formulari(peticio));
+                    break;
+                case "icgdesk.update/obtenirVersio":
+                    string versio = Path.Combine(carpetaDades, "versio.txt");
+                    text = File.Exists(versio) ? File.ReadAllText(versio).Trim() : "0";
+                    break;
+                case "icgdesk.update/descarregarVersio":
+                    return File.ReadAllBytes(Path.Combine(carpetaDades, "versio.zip"));
+                case "icgdesk.conf/guardarConfig":
+                    File.WriteAllText(Path.Combine(carpetaDades, "config_" + parametres["u"] + ".json"), new JavaScriptSerializer().Serialize(Formulari(peticio)));
+                    text = "1";
+                    break;
+                case "icgdesk.conf/obtenirConfig":
+                    string config = Path.Combine(carpetaDades, "config_" + parametres["u"] + ".json");
+                    text = File.Exists(config) ? File.ReadAllText(config) : "{}";
+                    break;
+                case "icgdesk.report/enregistraExcepcio":
+                    File.AppendAllText(Path.Combine(carpetaDades, "excepcions.log"), DateTime.Now + " " + string.Join(" | ", Formulari(peticio).Select(p => p.Key + ": " + p.Value)) + Environment.NewLine);
+                    text = "1";
+                    break;
+                default:
+                    throw new InvalidOperationException("Unknown method " + metode);
             }
-            throw new InvalidOperationException("Unknown method " + metode);
+            return Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>The fields of a form posted as application/x-www-form-urlencoded.</summary>
+        private static Dictionary<string, string> Formulari(Peticio peticio)
+        {
+            return Encoding.UTF8.GetString(peticio.cos).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Split(new[] { '=' }, 2))
+                .ToDictionary(p => Uri.UnescapeDataString(p[0].Replace('+', ' ')), p => Uri.UnescapeDataString(p[1].Replace('+', ' ')));
+        }
+
+        /// <summary>The user root ("/") when md5(user) and the password, sent as the client encrypts it, match a line of usuaris.txt; else -1.</summary>
+        private string Validar(Dictionary<string, string> formulari)
+        {
+            string usuaris = Path.Combine(carpetaDades, "usuaris.txt");
+            foreach (string[] usuari in (File.Exists(usuaris) ? File.ReadAllLines(usuaris) : new string[0]).Select(l => l.Split(new[] { ' ' }, 2)).Where(c => c.Length == 2))
+            {
+                if (Md5(Encoding.ASCII.GetBytes(usuari[0])) == formulari["u"] && ContrasenyaXifrada(usuari[1]) == formulari["ps"]) return "/";
+            }
+            return "-1";
+        }
+
+        /// <summary>The password as the client sends it: AES-CBC with the key and vector it shares with the server, zero padding, Base64 twice.</summary>
+        private static string ContrasenyaXifrada(string contrasenya)
+        {
+            using (RijndaelManaged aes = new RijndaelManaged { Key = Encoding.UTF8.GetBytes("CHANGE_ME_KEY_16"), IV = Encoding.UTF8.GetBytes("998B5B8897735126"), Mode = CipherMode.CBC, Padding = PaddingMode.Zeros })
+            {
+                byte[] text = Encoding.UTF8.GetBytes(contrasenya);
+                string xifrat = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(text, 0, text.Length));
+                return Convert.ToBase64String(Encoding.UTF8.GetBytes(xifrat));
+            }
+        }
+
+        private static string Md5(byte[] dades)
+        {
+            using (MD5 calcul = MD5.Create())
+            {
+                return BitConverter.ToString(calcul.ComputeHash(dades)).Replace("-", "").ToLower();
+            }
         }
 
         private static string RutaFisica(string carpetaUsuari, string ruta)
@@ -146,10 +225,7 @@ namespace ApiServidor
             if (info is FileInfo)
             {
                 mida = ((FileInfo)info).Length.ToString();
-                using (MD5 calcul = MD5.Create())
-                {
-                    md5 = BitConverter.ToString(calcul.ComputeHash(File.ReadAllBytes(ruta))).Replace("-", "").ToLower();
-                }
+                md5 = Md5(File.ReadAllBytes(ruta));
             }
             return string.Join("|", Segons(info.CreationTimeUtc), Segons(info.LastWriteTimeUtc), Segons(info.LastAccessTimeUtc), mida, md5);
         }

@@ -24,6 +24,14 @@ namespace Saraff.Twain
         public event EventHandler AcquireCompleted;
 
         private readonly List<Image> imatges = new List<Image>();
+
+        public Twain32()
+        {
+        }
+
+        public Twain32(System.ComponentModel.IContainer container)
+        {
+        }
         private TwainStateFlag estat;
 
         private static string Carpeta

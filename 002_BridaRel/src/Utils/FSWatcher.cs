@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 using System.Timers;
+using ZalbeTix.Utils;
 
 namespace BridaRel.Utils
 {

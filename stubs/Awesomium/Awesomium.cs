@@ -1,0 +1,221 @@
+// Stand-in for Awesomium (a Chromium-based renderer), which is not served and is not rebuilt here.
+// A plain control: it reads the local page named by Source, runs the page's inline scripts in
+// Jint (a JavaScript interpreter) with no document behind them, raises DocumentReady and then the
+// page's window.onload, records every script it is asked to run in ScriptsExecutats, and keeps the
+// global objects and the methods bound on them: the page, or JSObject.Invoke, calls a bound handler.
+// A script error goes to ConsoleMessage, as the renderer's console would show it.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Jint;
+using Jint.Native;
+using Jint.Runtime.Interop;
+
+namespace Awesomium.Core
+{
+    public enum WebViewType { Offscreen, Window }
+
+    public class WebPreferences
+    {
+        public static WebPreferences Default = new WebPreferences();
+
+        public bool Plugins, SmoothScrolling, AppCache, CanScriptsAccessClipboard, FileAccessFromFileURL, UniversalAccessFromFileURL, WebSecurity;
+    }
+
+    public class WebSession
+    {
+        // The stand-in keeps no cache.
+        public void ClearCache()
+        {
+        }
+    }
+
+    public static class WebCore
+    {
+        public static WebSession CreateWebSession(WebPreferences preferences)
+        {
+            return new WebSession();
+        }
+    }
+
+    public class UrlEventArgs : EventArgs
+    {
+        public Uri Url { get; internal set; }
+    }
+
+    public delegate void UrlEventHandler(object sender, UrlEventArgs e);
+
+    public class ConsoleMessageEventArgs : EventArgs
+    {
+        public string Message { get; internal set; }
+    }
+
+    public delegate void ConsoleMessageEventHandler(object sender, ConsoleMessageEventArgs e);
+
+    public class JSValue
+    {
+        private readonly object valor;
+
+        public JSValue(object valor)
+        {
+            this.valor = valor;
+        }
+
+        public static implicit operator JSValue(string valor)
+        {
+            return new JSValue(valor);
+        }
+
+        public static explicit operator string(JSValue valor)
+        {
+            return valor == null ? null : Convert.ToString(valor.valor);
+        }
+
+        public override string ToString()
+        {
+            return Convert.ToString(valor);
+        }
+    }
+
+    public class JavascriptMethodEventArgs : EventArgs
+    {
+        public string MethodName { get; internal set; }
+        public JSValue[] Arguments { get; internal set; }
+        public JSValue Result { get; set; }
+    }
+
+    public delegate void JavascriptMethodEventHandler(object sender, JavascriptMethodEventArgs e);
+
+    public class JSObject
+    {
+        private readonly Dictionary<string, JavascriptMethodEventHandler> metodes = new Dictionary<string, JavascriptMethodEventHandler>();
+        private readonly Engine motor;
+        private readonly JsObject objecteJs;
+
+        internal JSObject(Engine motor, string nom)
+        {
+            this.motor = motor;
+            objecteJs = new JsObject(motor);
+            motor.SetValue(nom, objecteJs);
+        }
+
+        public void Bind(string methodName, bool hasReturnValue, JavascriptMethodEventHandler handler)
+        {
+            metodes[methodName] = handler;
+            objecteJs.Set(methodName, new ClrFunction(motor, methodName, (thisObj, arguments) =>
+            {
+                JSValue resultat = Invoke(methodName, arguments.Select(a => new JSValue(a.ToObject())).ToArray());
+                return resultat == null ? JsValue.Undefined : new JsString((string)resultat);
+            }));
+        }
+
+        /// <summary>Calls the handler bound to methodName as the page does, and gives back its result.</summary>
+        public JSValue Invoke(string methodName, params JSValue[] args)
+        {
+            JavascriptMethodEventArgs e = new JavascriptMethodEventArgs { MethodName = methodName, Arguments = args };
+            metodes[methodName](this, e);
+            return e.Result;
+        }
+    }
+}
+
+namespace Awesomium.Windows.Forms
+{
+    using Awesomium.Core;
+
+    public class WebSessionProvider : Component
+    {
+        public WebPreferences Preferences { get; set; }
+        public List<WebControl> Views { get; private set; }
+
+        public WebSessionProvider(IContainer container)
+        {
+            Views = new List<WebControl>();
+            container.Add(this);
+        }
+    }
+
+    public class WebControl : Control
+    {
+        public event UrlEventHandler DocumentReady;
+        public event ConsoleMessageEventHandler ConsoleMessage;
+
+        public WebViewType ViewType { get; set; }
+        public List<string> ScriptsExecutats = new List<string>();
+
+        private Uri source;
+        private Engine motor = new Engine();
+        private readonly Dictionary<string, JSObject> objectesGlobals = new Dictionary<string, JSObject>();
+
+        public WebControl(IContainer container)
+        {
+            container.Add(this);
+        }
+
+        public Uri Source
+        {
+            get { return source; }
+            set
+            {
+                source = value;
+                if (IsHandleCreated) BeginInvoke(new Action(Carregar));
+            }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            BeginInvoke(new Action(Carregar));
+        }
+
+        private void Carregar()
+        {
+            if (source == null || !source.IsFile) return;
+            motor = new Engine();
+            objectesGlobals.Clear();
+            motor.Execute("var window = this;");
+            foreach (Match script in Regex.Matches(File.ReadAllText(source.LocalPath), @"<script[^>]*>(.*?)</script>", RegexOptions.Singleline))
+            {
+                Executar(script.Groups[1].Value);
+            }
+            UrlEventHandler handler = DocumentReady;
+            if (handler != null) handler(this, new UrlEventArgs { Url = source });
+            Executar("if (typeof window.onload == 'function') window.onload();");
+        }
+
+        private object Executar(string script)
+        {
+            try
+            {
+                return motor.Evaluate(script).ToObject();
+            }
+            catch (Exception e)
+            {
+                ConsoleMessageEventHandler handler = ConsoleMessage;
+                if (handler != null) handler(this, new ConsoleMessageEventArgs { Message = e.Message });
+                return null;
+            }
+        }
+
+        public JSObject CreateGlobalJavascriptObject(string name)
+        {
+            if (!objectesGlobals.ContainsKey(name)) objectesGlobals[name] = new JSObject(motor, name);
+            return objectesGlobals[name];
+        }
+
+        public void ExecuteJavascript(string script)
+        {
+            ExecuteJavascriptWithResult(script);
+        }
+
+        public JSValue ExecuteJavascriptWithResult(string script)
+        {
+            lock (ScriptsExecutats) ScriptsExecutats.Add(script);
+            return new JSValue(Executar(script));
+        }
+    }
+}
