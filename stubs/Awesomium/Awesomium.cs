@@ -44,7 +44,6 @@ namespace Awesomium.Core
 
     public class UrlEventArgs : EventArgs
     {
-        public Uri Url { get; internal set; }
     }
 
     public delegate void UrlEventHandler(object sender, UrlEventArgs e);
@@ -183,7 +182,7 @@ namespace Awesomium.Windows.Forms
                 Executar(script.Groups[1].Value);
             }
             UrlEventHandler handler = DocumentReady;
-            if (handler != null) handler(this, new UrlEventArgs { Url = source });
+            if (handler != null) handler(this, new UrlEventArgs());
             Executar("if (typeof window.onload == 'function') window.onload();");
         }
 

@@ -154,13 +154,18 @@ namespace BridaRel.Tests
         public string Cridar(Explorador explorador, string metode, params string[] arguments)
         {
             string resultat = null;
-            ALaUI(() => resultat = (string)explorador.wcExplorador.CreateGlobalJavascriptObject("objecteNatiu").Invoke(metode, arguments.Select(a => (JSValue)a).ToArray()));
+            ALaUI(() => resultat = (string)Invocar(explorador, metode, arguments));
             return resultat;
         }
 
         public void IniciarCrida(Explorador explorador, string metode, params string[] arguments)
         {
-            Iniciar(() => explorador.wcExplorador.CreateGlobalJavascriptObject("objecteNatiu").Invoke(metode, arguments.Select(a => (JSValue)a).ToArray()));
+            Iniciar(() => Invocar(explorador, metode, arguments));
+        }
+
+        private static JSValue Invocar(Explorador explorador, string metode, string[] arguments)
+        {
+            return explorador.wcExplorador.CreateGlobalJavascriptObject("objecteNatiu").Invoke(metode, arguments.Select(a => (JSValue)a).ToArray());
         }
 
         /// <summary>Answers Mono's open, save or folder dialog with a path, as a user does.</summary>
