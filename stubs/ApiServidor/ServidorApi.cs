@@ -73,8 +73,20 @@ namespace ApiServidor
             return Encoding.UTF8.GetString(Convert.FromBase64String(base64));
         }
 
-        /// <summary>HTTP/1.1 over one connection, request after request, until the client closes it.</summary>
+        /// <summary>HTTP/1.1 over one connection, request after request, until the client closes it,
+        /// also in the middle of a request, as a cancelled upload does.</summary>
         private void Atendre(TcpClient client)
+        {
+            try
+            {
+                Servir(client);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private void Servir(TcpClient client)
         {
             using (client)
             using (NetworkStream stream = client.GetStream())
@@ -96,7 +108,9 @@ namespace ApiServidor
                     peticio.cos = new byte[int.Parse(peticio.Capcalera("Content-Length") ?? "0")];
                     for (int llegits = 0; llegits < peticio.cos.Length; )
                     {
-                        llegits += stream.Read(peticio.cos, llegits, peticio.cos.Length - llegits);
+                        int llegit = stream.Read(peticio.cos, llegits, peticio.cos.Length - llegits);
+                        if (llegit == 0) return;
+                        llegits += llegit;
                     }
 
                     string estat = "200 OK";

@@ -1,19 +1,19 @@
 // Stand-in for Awesomium (a Chromium-based renderer), which is not served and is not rebuilt here.
-// A plain control: it reads the local page named by Source, runs the page's inline scripts in
-// Jint (a JavaScript interpreter) with no document behind them, raises DocumentReady and then the
-// page's window.onload, records every script it is asked to run in ScriptsExecutats, and keeps the
-// global objects and the methods bound on them: the page, or JSObject.Invoke, calls a bound handler.
+// A plain control: it shows the local page named by Source as WinForms controls and runs its scripts
+// (Pagina.cs, shared with the CefSharp stand-in), raises DocumentReady and then the page's window.onload,
+// records every script it is asked to run in ScriptsExecutats, and keeps the global objects and the
+// methods bound on them: the page, or JSObject.Invoke, calls a bound handler.
 // A script error goes to ConsoleMessage, as the renderer's console would show it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Jint;
 using Jint.Native;
 using Jint.Runtime.Interop;
+using Pagines;
 
 namespace Awesomium.Core
 {
@@ -147,12 +147,13 @@ namespace Awesomium.Windows.Forms
         public List<string> ScriptsExecutats = new List<string>();
 
         private Uri source;
-        private Engine motor = new Engine();
+        private Pagina pagina;
         private readonly Dictionary<string, JSObject> objectesGlobals = new Dictionary<string, JSObject>();
 
         public WebControl(IContainer container)
         {
             container.Add(this);
+            pagina = new Pagina("", Error, null, null);
         }
 
         public Uri Source
@@ -174,35 +175,24 @@ namespace Awesomium.Windows.Forms
         private void Carregar()
         {
             if (source == null || !source.IsFile) return;
-            motor = new Engine();
             objectesGlobals.Clear();
-            motor.Execute("var window = this;");
-            foreach (Match script in Regex.Matches(File.ReadAllText(source.LocalPath), @"<script[^>]*>(.*?)</script>", RegexOptions.Singleline))
-            {
-                Executar(script.Groups[1].Value);
-            }
+            Controls.Clear();
+            pagina = new Pagina(File.ReadAllText(source.LocalPath), Error, (s, e) => OnKeyDown(e), (s, e) => OnKeyUp(e));
+            Controls.Add(pagina.Panell);
             UrlEventHandler handler = DocumentReady;
             if (handler != null) handler(this, new UrlEventArgs());
-            Executar("if (typeof window.onload == 'function') window.onload();");
+            pagina.Executar("if (typeof window.onload == 'function') window.onload();");
         }
 
-        private object Executar(string script)
+        private void Error(string missatge)
         {
-            try
-            {
-                return motor.Evaluate(script).ToObject();
-            }
-            catch (Exception e)
-            {
-                ConsoleMessageEventHandler handler = ConsoleMessage;
-                if (handler != null) handler(this, new ConsoleMessageEventArgs { Message = e.Message });
-                return null;
-            }
+            ConsoleMessageEventHandler handler = ConsoleMessage;
+            if (handler != null) handler(this, new ConsoleMessageEventArgs { Message = missatge });
         }
 
         public JSObject CreateGlobalJavascriptObject(string name)
         {
-            if (!objectesGlobals.ContainsKey(name)) objectesGlobals[name] = new JSObject(motor, name);
+            if (!objectesGlobals.ContainsKey(name)) objectesGlobals[name] = new JSObject(pagina.Motor, name);
             return objectesGlobals[name];
         }
 
@@ -214,7 +204,7 @@ namespace Awesomium.Windows.Forms
         public JSValue ExecuteJavascriptWithResult(string script)
         {
             lock (ScriptsExecutats) ScriptsExecutats.Add(script);
-            return new JSValue(Executar(script));
+            return new JSValue(pagina.Executar(script));
         }
     }
 }

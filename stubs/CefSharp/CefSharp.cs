@@ -1,14 +1,14 @@
 // Stand-in for CefSharp (the Chromium renderer), which is not served and is not rebuilt here.
-// A plain control that loads a local page, raises FrameLoadEnd from another thread after the page
-// is shown, as CEF does, records each script it is asked to run in ScriptsExecutats, and keeps the
-// bound objects: a script that calls a function of the page runs the objecteNatiu-style calls
-// written in that function's body (name.method()), the only script it carries out.
+// A plain control that shows a local page as WinForms controls and runs its scripts (Pagina.cs, shared
+// with the Awesomium stand-in), raises FrameLoadEnd from another thread after the page is shown, as CEF
+// does, records each script it is asked to run in ScriptsExecutats and runs it on the page, where the
+// objects given to RegisterJsObject are reached by their names.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
+using Pagines;
 
 namespace CefSharp
 {
@@ -47,17 +47,17 @@ namespace CefSharp.WinForms
         public BrowserSettings BrowserSettings = new BrowserSettings();
         public List<string> ScriptsExecutats = new List<string>();
 
-        private readonly string pagina;
-        private readonly Dictionary<string, object> objectes = new Dictionary<string, object>();
+        private readonly Pagina pagina;
 
         public ChromiumWebBrowser(string address)
         {
-            pagina = File.ReadAllText(address);
+            pagina = new Pagina(File.ReadAllText(address), Console.Error.WriteLine, (s, e) => OnKeyDown(e), (s, e) => OnKeyUp(e));
+            Controls.Add(pagina.Panell);
         }
 
         public void RegisterJsObject(string name, object objectToBind)
         {
-            objectes[name] = objectToBind;
+            pagina.Motor.SetValue(name, objectToBind);
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -74,17 +74,7 @@ namespace CefSharp.WinForms
         public void ExecuteScriptAsync(string script)
         {
             lock (ScriptsExecutats) ScriptsExecutats.Add(script);
-            Match funcio = Regex.Match(script, @"^\s*(\w+)\s*\(");
-            if (!funcio.Success) return;
-            Match cos = Regex.Match(pagina, @"function\s+" + funcio.Groups[1].Value + @"\s*\([^)]*\)\s*\{(?<cos>[^}]*)\}");
-            foreach (Match crida in Regex.Matches(cos.Groups["cos"].Value, @"(\w+)\.(\w+)\(\)"))
-            {
-                object objecte;
-                if (objectes.TryGetValue(crida.Groups[1].Value, out objecte))
-                {
-                    objecte.GetType().GetMethod(crida.Groups[2].Value).Invoke(objecte, null);
-                }
-            }
+            pagina.Executar(script);
         }
     }
 }
