@@ -101,9 +101,9 @@ namespace BridaRel.Tests
         }
 
         /// <summary>Starts on the UI thread what opens a modal window, without waiting for it.</summary>
-        public void Iniciar(Action accio)
+        public IAsyncResult Iniciar(Action accio)
         {
-            ui.BeginInvoke(accio);
+            return ui.BeginInvoke(accio);
         }
 
         public string Servidor(string ruta)
@@ -418,13 +418,15 @@ namespace BridaRel.Tests
             File.Delete(Path.Combine(manager.rutaManager, Constants.nomFitxerActualitzacions));
             try
             {
-                manager.Iniciar(() => manager.jalrotor.navegar("/actualitzada", 2, "Actualitzada"));
+                IAsyncResult navegacio = manager.Iniciar(() => manager.jalrotor.navegar("/actualitzada", 2, "Actualitzada"));
                 FinestraActualitzar finestra = Manager.Finestra<FinestraActualitzar>();
                 Manager.Clicar(finestra, "btActualitzar");
                 Manager.Esperar(() => finestra.Controls.Find("lblEstatDescarrega", true)[0].Text == Traduccions.obtenirTraduccio("app.nativa.actualitzacionsDescarregades"));
                 Assert.Equal("nou", File.ReadAllText(Path.Combine(extreta, "nou.txt")));
                 Manager.Clicar(finestra, "btCancelar");
                 Manager.Finestra<Explorador>(e => e.rutaInicial == "/actualitzada");
+                // navegar goes on after the window closes; the next navigation must not run inside it.
+                Assert.True(navegacio.AsyncWaitHandle.WaitOne(30000));
             }
             finally
             {
