@@ -47,7 +47,8 @@ namespace Pagines
                 }
                 else if (nom == "input")
                 {
-                    if (Atribut(atributs, "placeholder") != null) Panell.Controls.Add(new Label { Text = Atribut(atributs, "placeholder"), AutoSize = true });
+                    string placeholder = Atribut(atributs, "placeholder");
+                    if (placeholder != null) Panell.Controls.Add(new Label { Text = placeholder, AutoSize = true });
                     control = new TextBox { Width = 250 };
                 }
                 else if (nom == "progress")
@@ -57,8 +58,11 @@ namespace Pagines
                 else
                 {
                     control = new Label { Text = text, AutoSize = true, MaximumSize = new System.Drawing.Size(360, 0) };
-                    if (nom == "div" && Panell.Controls.Count > 0) Panell.SetFlowBreak(Panell.Controls[Panell.Controls.Count - 1], true);
-                    Panell.SetFlowBreak(control, nom == "div");
+                    if (nom == "div")
+                    {
+                        if (Panell.Controls.Count > 0) Panell.SetFlowBreak(Panell.Controls[Panell.Controls.Count - 1], true);
+                        Panell.SetFlowBreak(control, true);
+                    }
                 }
                 control.KeyDown += teclaPremuda;
                 control.KeyUp += teclaAlliberada;
@@ -128,11 +132,13 @@ namespace Pagines
             {
                 ProgressBar barra = control as ProgressBar;
                 if (barra == null) ALaUI(() => control.Text = Convert.ToString(value));
-                else if (Convert.ToInt32(value) != valorBarra)
+                else
                 {
                     // A progress is set far more often than it changes: only a change goes to the control's thread.
-                    valorBarra = Math.Max(0, Math.Min(barra.Maximum, Convert.ToInt32(value)));
-                    ALaUI(() => barra.Value = valorBarra);
+                    int nou = Math.Max(0, Math.Min(barra.Maximum, Convert.ToInt32(value)));
+                    if (nou == valorBarra) return;
+                    valorBarra = nou;
+                    ALaUI(() => barra.Value = nou);
                 }
             }
         }
