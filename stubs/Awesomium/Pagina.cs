@@ -93,6 +93,7 @@ namespace Pagines
 
         public object Executar(string script)
         {
+            string missatge;
             lock (Motor)
             {
                 try
@@ -101,10 +102,12 @@ namespace Pagines
                 }
                 catch (Exception e)
                 {
-                    error(e.Message);
-                    return null;
+                    missatge = e.Message;
                 }
             }
+            // The error is told once the engine is free: the renderer's console may run a script from another thread.
+            error(missatge);
+            return null;
         }
     }
 
