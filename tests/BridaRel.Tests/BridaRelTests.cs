@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Awesomium.Core;
+using Comu;
 using BridaRel.Finestres;
 using Xunit;
 
@@ -30,6 +31,7 @@ namespace BridaRel.Tests
         public readonly Jalrotor jalrotor;
         public readonly bool validat;
         private readonly Control ui;
+        private readonly Thread fil;
 
         public Manager()
         {
@@ -50,7 +52,7 @@ namespace BridaRel.Tests
 
             ManualResetEvent preparat = new ManualResetEvent(false);
             Control control = null;
-            Thread fil = new Thread(() =>
+            fil = new Thread(() =>
             {
                 control = new Control();
                 control.CreateControl();
@@ -79,6 +81,7 @@ namespace BridaRel.Tests
 
         public void Dispose()
         {
+            Fil.Acabar(ui, fil);
             servidor.Kill();
             AturarSync();
         }
@@ -95,9 +98,7 @@ namespace BridaRel.Tests
 
         public void ALaUI(Action accio)
         {
-            IAsyncResult resultat = ui.BeginInvoke(accio);
-            Assert.True(resultat.AsyncWaitHandle.WaitOne(60000), "The UI thread is blocked");
-            ui.EndInvoke(resultat);
+            Fil.AlFil(ui, accio);
         }
 
         /// <summary>Starts on the UI thread what opens a modal window, without waiting for it.</summary>
@@ -168,11 +169,12 @@ namespace BridaRel.Tests
             return explorador.wcExplorador.CreateGlobalJavascriptObject("objecteNatiu").Invoke(metode, arguments.Select(a => (JSValue)a).ToArray());
         }
 
-        /// <summary>Answers Mono's open, save or folder dialog with a path, as a user does.</summary>
+        /// <summary>Answers Mono's open, save or folder dialog with a path, as a user does. A file dialog first goes to the
+        /// path's folder: it opens on the folder in the user's Mono settings, which may be gone (then Mono shows Desktop).</summary>
         public static void Triar(string ruta)
         {
             Form dialeg = Esperar(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible));
-            dialeg.Invoke((MethodInvoker)(() =>
+            Fil.AlFil(dialeg, () =>
             {
                 object propietari = Camp(dialeg, "owner");
                 if (propietari is FolderBrowserDialog)
@@ -182,10 +184,12 @@ namespace BridaRel.Tests
                 }
                 else
                 {
+                    object vista = Camp(propietari, "mwfFileView");
+                    vista.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(vista, new object[] { null, Path.GetDirectoryName(ruta) });
                     ((ComboBox)Camp(propietari, "fileNameComboBox")).Text = ruta;
                     ((Button)Camp(propietari, "openSaveButton")).PerformClick();
                 }
-            }));
+            });
         }
 
         public static object Camp(object objecte, string nom)
@@ -202,12 +206,12 @@ namespace BridaRel.Tests
         {
             Form missatge = Esperar(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible));
             Assert.Contains(text, (string)Camp(missatge, "msgbox_text"));
-            missatge.Invoke((MethodInvoker)(() => missatge.Controls.OfType<Button>().First().PerformClick()));
+            Fil.AlFil(missatge, () => missatge.Controls.OfType<Button>().First().PerformClick());
         }
 
         public static void Clicar(Form finestra, string boto)
         {
-            finestra.Invoke((MethodInvoker)(() => ((Button)finestra.Controls.Find(boto, true)[0]).PerformClick()));
+            Fil.AlFil(finestra, () => ((Button)finestra.Controls.Find(boto, true)[0]).PerformClick());
         }
     }
 
@@ -366,7 +370,7 @@ namespace BridaRel.Tests
             Sobre sobre = Manager.Finestra<Sobre>();
             Assert.Contains(sobre.Controls.OfType<Label>(), l => l.Text.EndsWith(": " + manager.jalrotor.versioJalrotor));
             Assert.Contains(sobre.Controls.OfType<PictureBox>(), p => p.Image != null);
-            sobre.Invoke((MethodInvoker)sobre.Close);
+            Fil.AlFil(sobre, sobre.Close);
         }
 
         [Fact]
@@ -380,7 +384,7 @@ namespace BridaRel.Tests
             manager.ALaUI(() => pagina.CreateGlobalJavascriptObject("objecteNatiu").Invoke("navegar", "/rapid", "2", "Rapid"));
             Explorador explorador = Manager.Finestra<Explorador>(e => e.rutaInicial == "/rapid");
             Assert.True(explorador.esAccesRapid);
-            accessos.Invoke((MethodInvoker)accessos.Close);
+            Fil.AlFil(accessos, accessos.Close);
         }
 
         [Fact]
@@ -405,7 +409,7 @@ namespace BridaRel.Tests
             Manager.Esperar(() => File.Exists(desada));
             Assert.Contains("\"urlPortal\":\"http://portal\"", File.ReadAllText(desada));
             Manager.Esperar(() => configuracio.wcConfiguracio.ScriptsExecutats.Contains("configuracioGuardada('1')"));
-            configuracio.Invoke((MethodInvoker)configuracio.Close);
+            Fil.AlFil(configuracio, configuracio.Close);
         }
 
         [Fact]

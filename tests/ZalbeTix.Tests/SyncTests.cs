@@ -11,6 +11,7 @@ using System.Diagnostics;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
+using Comu;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,6 +29,8 @@ namespace ZalbeTix.Tests
         public readonly string usuari = Funcions.calcularHashMD5("usuari1");
         public readonly PipeClient.Client pipe = new PipeClient.Client();
         public readonly BlockingCollection<string> rebuts = new BlockingCollection<string>();
+        private readonly Control ui;
+        private readonly Thread fil;
 
         public Sync()
         {
@@ -38,9 +41,15 @@ namespace ZalbeTix.Tests
             servidor = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ApiServidor.exe"), "8971 " + dades) { UseShellExecute = false });
             Constants.urlApiv3 = "http://127.0.0.1:8971/";
 
-            Thread ui = new Thread(() => Application.Run(new Principal())) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            Control control = null;
+            fil = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                Application.Run(new Principal());
+            }) { IsBackground = true };
+            fil.SetApartmentState(ApartmentState.STA);
+            fil.Start();
             pipe.PipeName = @"\\.\pipe\op" + Funcions.calcularHashMD5(Environment.UserName);
             pipe.MessageReceived += missatge => rebuts.Add(Funcions.Base64Decode(missatge));
             for (int i = 0; ; i++)
@@ -48,12 +57,17 @@ namespace ZalbeTix.Tests
                 try { pipe.Connect(); break; }
                 catch (Exception) { if (i > 50) throw; Thread.Sleep(100); }
             }
+            // The pipe answers once Principal has started, after the control.
+            ui = control;
             Enviar("0", "usuari1", "secret", AppDomain.CurrentDomain.BaseDirectory, "ca");
             Esperar(() => Constants.instanciaJalrotor != null);
         }
 
         public void Dispose()
         {
+            // A notification closes itself from a timer 3 s after its job, through the Sync's UI thread, which must still run then.
+            Thread.Sleep(5000);
+            Fil.Acabar(ui, fil);
             servidor.Kill();
         }
 
@@ -98,7 +112,7 @@ namespace ZalbeTix.Tests
         {
             T finestra = null;
             Esperar(() => (finestra = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null);
-            finestra.Invoke((MethodInvoker)(() => ((Button)finestra.Controls.Find(boto, true)[0]).PerformClick()));
+            Fil.AlFil(finestra, () => ((Button)finestra.Controls.Find(boto, true)[0]).PerformClick());
         }
 
         public string Rebut()
@@ -246,12 +260,12 @@ namespace ZalbeTix.Tests
             sync.Enviar("3");
             Sync.Esperar(() => (finestra = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Select Source")) != null);
             Form font = finestra;
-            font.Invoke((MethodInvoker)(() => font.Controls.OfType<Button>().First().PerformClick()));
+            Fil.AlFil(font, () => font.Controls.OfType<Button>().First().PerformClick());
 
             sync.Enviar("6");
             Sync.Esperar(() => (finestra = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null);
             Form missatge = finestra;
-            missatge.Invoke((MethodInvoker)(() => missatge.Controls.OfType<Button>().First().PerformClick()));
+            Fil.AlFil(missatge, () => missatge.Controls.OfType<Button>().First().PerformClick());
             Sync.Esperar(() => !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"));
         }
     }
