@@ -142,9 +142,9 @@ namespace DorneRix
                 case "ACTIVARBALANZA":
                     if (_controlBalanza.ActivarBalanza())
                     {
-                        // An empty argument also hides the PC display after a successful
-                        // activation; any other value leaves it as it was.
-                        if (sValor.Equals(""))
+                        // An empty or missing argument also hides the PC display after a
+                        // successful activation; any other value leaves it as it was.
+                        if (String.IsNullOrEmpty(sValor))
                         {
                             _controlBalanza.DisplayPCOcultar();
                         }

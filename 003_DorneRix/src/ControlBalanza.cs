@@ -28,8 +28,8 @@ namespace DorneRix
         private bool _printerActive = false;
         private bool _cashDrawerActive = false;
         /// <summary>
-        /// Caches the mode last sent with VENTA_UNITARIOS_MODO. It starts false, so a first request
-        /// for 0 returns without contacting the scale.
+        /// Caches the mode last sent with VENTA_UNITARIOS_MODO. ActivarBalanza sets it true, since
+        /// an activated scale is in weighed mode.
         /// </summary>
         private bool _bDisplayPeso = false;
 
@@ -161,11 +161,15 @@ namespace DorneRix
                             _posDevice.Open();
                             _posDevice.DirectIOEvent += new DirectIOEventHandler(posScale_OnDirectIOEvent);
                             _posScale = (Scale)_posDevice;
-                            // _scaleActiva is set before the DirectIO(260) call, so if that call
-                            // throws, the scale stays open and marked active while Resultado stays
-                            // false.
+                            // _scaleActiva is set before the Claim and DirectIO(260) calls, so if
+                            // one throws, the scale stays open and marked active while Resultado
+                            // stays false. Like the printer, the scale must be claimed and enabled
+                            // before it reads a weight.
                             _scaleActiva = true;
+                            _posScale.Claim(1000);
+                            _posScale.DeviceEnabled = true;
                             _posScale.DirectIO(260, (int)ValoresScaleDIO_VENTA_UNITARIOS_MODO.PESADO, null);
+                            _bDisplayPeso = true;
                             Resultado = true;
                         }
                     }
@@ -635,6 +639,7 @@ namespace DorneRix
                 // Height is measured with wrapping at width 432 and rounded up, so long lines wrap
                 // onto extra rows instead of being cut.
                 float AltoFichero = g.MeasureString(strGadget, Letra, Ancho).Height;
+                g.Dispose();
 
                 Bitmap Impresion = new Bitmap(Ancho, Convert.ToInt32(Math.Ceiling(AltoFichero)), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 g = Graphics.FromImage(Impresion);
@@ -648,6 +653,7 @@ namespace DorneRix
                 // Doc.bmp in the same folder.
                 File.Delete(Fichero);
                 Impresion.Save(Path.Combine(Path.GetDirectoryName(Fichero), "Doc.bmp"));
+                Impresion.Dispose();
                 return ImprimirBitmap(Path.Combine(Path.GetDirectoryName(Fichero), "Doc.bmp"), 0);
             }
             catch (Exception ex)

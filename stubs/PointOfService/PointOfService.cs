@@ -162,6 +162,7 @@ namespace Microsoft.PointOfService
         public decimal ReadWeight(int timeout)
         {
             Comprovar();
+            if (!DeviceEnabled) throw new PosControlException("Scale is not enabled");
             return Convert.ToDecimal(PosExplorer.Valor("peso"));
         }
 

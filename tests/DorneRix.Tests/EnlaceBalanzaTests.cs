@@ -44,9 +44,9 @@ namespace DorneRix.Tests
             return File.Exists(Ruta("PointOfService.log")) ? File.ReadAllText(Ruta("PointOfService.log")) : "";
         }
 
-        string[] Peticion(string peticion, string valor)
+        string[] Peticion(params string[] lineas)
         {
-            File.WriteAllLines(Path.Combine(bpc, "IN", "Info.txt"), new[] { peticion, valor });
+            File.WriteAllLines(Path.Combine(bpc, "IN", "Info.txt"), lineas);
             File.WriteAllText(Path.Combine(bpc, "IN", "Ok.txt"), "");
             Assert.True(enlace.GetHayPeticion());
             enlace.CustomTratarPeticionAndRespuesta();
@@ -66,7 +66,7 @@ namespace DorneRix.Tests
 
         [Theory]
         [InlineData("MOSTRARDISPLAYPCPESOCONINFO", "1|Manzanas|1.25", "Dibal Scale: DirectIO 225 0 |Dibal Scale: DisplayText Manzanas|Dibal Scale: UnitPrice 1250")]
-        [InlineData("MOSTRARDISPLAYPCUNITARIOCONINFO", "0|Pera|2.5", "Dibal Scale: DisplayText Pera|Dibal Scale: UnitPrice 2500")]
+        [InlineData("MOSTRARDISPLAYPCUNITARIOCONINFO", "0|Pera|2.5", "Dibal Scale: DirectIO 235 0 |Dibal Scale: DisplayText Pera|Dibal Scale: UnitPrice 2500")]
         [InlineData("MOSTRARDISPLAYPCARTICULO", "", "Dibal Scale: DirectIO 225 0 ")]
         [InlineData("DISPLAYPCOCULTAR", "", "Dibal Scale: DirectIO 227 0 ")]
         [InlineData("DISPLAYPCENVIARDESCRIPCIONARTICULO", "Uvas", "Dibal Scale: DisplayText Uvas")]
@@ -86,6 +86,13 @@ namespace DorneRix.Tests
             {
                 Assert.Contains(linea + Environment.NewLine, Log());
             }
+        }
+
+        [Fact]
+        public void ActivarBalanzaSinArgumentoOcultaElDisplay()
+        {
+            Assert.Equal(new[] { "ACTIVARBALANZA", "", "", "" }, Peticion("ACTIVARBALANZA"));
+            Assert.Contains("Dibal Scale: DirectIO 227 0 ", Log());
         }
 
         [Fact]
@@ -146,6 +153,7 @@ namespace DorneRix.Tests
             balanza.ActivarBalanza();
             balanza.DisplayPCEnviarDescripcionArticulo("Kiwi");
             balanza.DisplayPCMostrarPrecioArticulo(3.5f);
+            balanza.EnviaComportamientoArticulo(0);
             File.Delete(Ruta("PointOfService.log"));
 
             balanza.posScale_OnDirectIOEvent(null, new DirectIOEventArgs(2));
