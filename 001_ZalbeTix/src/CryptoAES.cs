@@ -33,7 +33,7 @@ namespace ZalbeTix
             rDel.Padding = PaddingMode.Zeros;
             ICryptoTransform cTransform = rDel.CreateDecryptor();
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
-            return System.Text.Encoding.UTF8.GetString(resultArray);
+            return System.Text.Encoding.UTF8.GetString(resultArray).TrimEnd('\0');
         }
     }
 }

@@ -89,11 +89,13 @@ namespace ZalbeTix
         {
             try
             {
-                FileStream file = File.Open(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-                System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
+                byte[] retVal;
+                using (FileStream file = File.Open(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                {
+                    System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
 
-                byte[] retVal = md5.ComputeHash(file);
-                file.Close();
+                    retVal = md5.ComputeHash(file);
+                }
 
                 StringBuilder sb = new StringBuilder();
                 for (int i = 0; i < retVal.Length; i++)
@@ -295,8 +297,9 @@ namespace ZalbeTix
 
             if (timestampGravat != string.Empty)
             {
-                Int64 unixTimestampGravat = System.Convert.ToInt64(timestampGravat);
-                Int64 unixTimestamp = System.Convert.ToInt64(Funcions.GetTimestamp(DateTime.Now));
+                // Els timestamps són dates (yyyyMMddHHmmssffff): es comparen en deumil·lèsimes de segon
+                Int64 unixTimestampGravat = DateTime.ParseExact(timestampGravat, "yyyyMMddHHmmssffff", System.Globalization.CultureInfo.InvariantCulture).Ticks / 1000;
+                Int64 unixTimestamp = DateTime.Now.Ticks / 1000;
 
                 if (unixTimestamp != unixTimestampGravat && (unixTimestamp - unixTimestampGravat) > 200000)
                 {

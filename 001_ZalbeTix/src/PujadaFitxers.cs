@@ -85,18 +85,25 @@ namespace ZalbeTix
                 // Ordenam els elementsPujar a la cua de pujada
                 foreach (string element in elements)
                 {
-                    // Throws for a path that no longer exists. The catch below then ends the whole
-                    // loop, so items after it in the drop are not queued.
-                    FileAttributes attr = File.GetAttributes(element);
+                    try
+                    {
+                        // Throws for a path that no longer exists. Only that item is skipped; the
+                        // items after it in the drop are still queued.
+                        FileAttributes attr = File.GetAttributes(element);
 
-                    // detect whether its a directory or file
-                    if ((attr & FileAttributes.Directory) == FileAttributes.Directory)
-                    {
-                        afegirCarpeta(element, "normal", rutaActual, usuariJalrotor);
+                        // detect whether its a directory or file
+                        if ((attr & FileAttributes.Directory) == FileAttributes.Directory)
+                        {
+                            afegirCarpeta(element, "normal", rutaActual, usuariJalrotor);
+                        }
+                        else
+                        {
+                            afegirFitxer(element, rutaActual, usuariJalrotor);
+                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        afegirFitxer(element, rutaActual, usuariJalrotor);
+                        Funcions.capturarExcepcio(ex);
                     }
                 }
 
@@ -193,6 +200,12 @@ namespace ZalbeTix
                         {
                             recorrerDirectori(elementCarpeta.rutaLocalCarpeta, elementCarpeta.rutaServidor, elementCarpeta.rutaLocalCarpeta, elementCarpeta.accio, null, elementCarpeta.usuariJalrotor);
                         }
+
+                        // A folder with no files starts no upload, so the next item is taken here.
+                        if (!pujadaIniciada)
+                        {
+                            procesarElementsInici();
+                        }
                     }
                     else
                     {
@@ -252,6 +265,11 @@ namespace ZalbeTix
                             Funcions.escriureLog("(procesarSeguentElement) 4");
 
                             recorrerDirectori(elementCarpeta.rutaLocalCarpeta, elementCarpeta.rutaServidor, elementCarpeta.rutaLocalCarpeta, elementCarpeta.accio, null, elementCarpeta.usuariJalrotor);
+                        }
+
+                        if (!pujadaIniciada)
+                        {
+                            procesarSeguentElement();
                         }
                     }
                     else
@@ -526,6 +544,7 @@ namespace ZalbeTix
                     Funcions.escriureLog("(client_UploadFileCompleted) 5");
 
                     string js = "var n = new Notificacions(); n.crearNotContingut('" + Traduccions.obtenirTraduccio("app.nativa.quotaExcedida") + "', {codiIcona: 'fa-hdd-o'});";
+                    notificacioPujar.wcNotificacio.ExecuteScriptAsync(js);
 
                     // Quota exceeded: the remaining items are dropped, because every one of them
                     // would fail the same way.
@@ -537,6 +556,7 @@ namespace ZalbeTix
                     Funcions.escriureLog("(client_UploadFileCompleted) 6");
 
                     string js = "var n = new Notificacions(); n.crearNotContingut('Error: " + resultat + "', {codiIcona: 'fa-exclamation-triangle'});";
+                    notificacioPujar.wcNotificacio.ExecuteScriptAsync(js);
 
                     elementsPujar.Clear();
                     pujadaIniciada = false;
@@ -544,6 +564,12 @@ namespace ZalbeTix
             }
             catch (Exception)
             {
+                // A cancelled or failed upload has no result: the queue goes on with the next item,
+                // unless a cancel has already started it on a new client.
+                if (sender == client)
+                {
+                    procesarSeguentElement();
+                }
             }
         }
 
@@ -629,6 +655,7 @@ namespace ZalbeTix
                             element.usuariJalrotor = usuariJalrotor;
                             elementsPujar.Add(element);
                         }
+                        fitxerJaExisteix.Dispose();
                     }
                 }
                 else
@@ -743,6 +770,7 @@ namespace ZalbeTix
                             element.usuariJalrotor = usuariJalrotor;
                             elementsPujar.Add(element);
                         }
+                        carpetaJaExisteix.Dispose();
                     }
                 }
                 else

@@ -115,6 +115,14 @@ namespace ZalbeTix.Tests
             Fil.AlFil(finestra, () => ((Button)finestra.Controls.Find(boto, true)[0]).PerformClick());
         }
 
+        /// <summary>Waits for a message box and closes it.</summary>
+        public static void TancarMissatge()
+        {
+            Form missatge = null;
+            Esperar(() => (missatge = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null);
+            Fil.AlFil(missatge, () => missatge.Controls.OfType<Button>().First().PerformClick());
+        }
+
         public string Rebut()
         {
             string missatge;
@@ -183,6 +191,22 @@ namespace ZalbeTix.Tests
             Assert.Equal("/carpetes", sync.Rebut());
             Assert.Equal("z", File.ReadAllText(sync.Servidor("carpetes/Carpeta/z.txt")));
             Assert.False(Directory.Exists(sync.Servidor("carpetes/Carpeta (1)")));
+
+            // A path gone (its error is shown) and an empty folder are passed over; the file between them is uploaded.
+            Directory.CreateDirectory(Path.Combine(sync.local, "Buida"));
+            sync.EnviarComanda(1, "/saltats", llista: Path.Combine(sync.local, "noHiEs.txt") + ";" + sync.Local("s.txt", "s") + ";" + Path.Combine(sync.local, "Buida"));
+            Sync.TancarMissatge();
+            Assert.Equal("/saltats", sync.Rebut());
+            Assert.Equal("s", File.ReadAllText(sync.Servidor("saltats/s.txt")));
+
+            // A file the server fails to save does not stop the queue.
+            Directory.CreateDirectory(sync.Servidor("fallides/F/a.txt"));
+            sync.Local("F/a.txt", "a");
+            sync.Local("F/sub/b.txt", "b");
+            sync.EnviarComanda(2, "/fallides", llista: Path.Combine(sync.local, "F"));
+            Sync.Clicar<Finestres.CarpetaJaExisteix>("btCombinar");
+            Assert.Equal("/fallides", sync.Rebut());
+            Assert.Equal("b", File.ReadAllText(sync.Servidor("fallides/F/sub/b.txt")));
         }
 
         [Fact]
@@ -195,7 +219,8 @@ namespace ZalbeTix.Tests
 
             File.WriteAllText(Path.Combine(sync.dades, "quota.txt"), "1");
             sync.EnviarComanda(1, "/quota", llista: sync.Local("q1.txt", "q1") + ";" + sync.Local("q2.txt", "q2"));
-            Thread.Sleep(4000);
+            Sync.Esperar(() => Application.OpenForms.OfType<Notificacions.NotificacioPujarFitxers>().ToList()
+                .Any(n => { lock (n.wcNotificacio.ScriptsExecutats) return n.wcNotificacio.ScriptsExecutats.Any(s => s.Contains("crearNotContingut('Quota excedida'")); }));
             Assert.False(Directory.Exists(sync.Servidor("quota")));
 
             File.Delete(Path.Combine(sync.dades, "quota.txt"));
@@ -218,6 +243,10 @@ namespace ZalbeTix.Tests
             Assert.Equal("/escanejats", sync.Rebut());
             string pdf = File.ReadAllText(Directory.GetFiles(sync.Servidor("escanejats"), "*.pdf").Single(), Encoding.GetEncoding(28591));
             Assert.Contains("/Type/Pages/Count 2", pdf);
+
+            // An image that cannot be added leaves the document as it was.
+            iTextSharp.text.Document document = new iTextSharp.text.Document();
+            Assert.Same(document, Constants.instanciaJalrotor.posarImatgePDF(document, Path.Combine(escaner, "noHiEs.jpg")));
         }
 
         [Fact]
@@ -263,9 +292,7 @@ namespace ZalbeTix.Tests
             Fil.AlFil(font, () => font.Controls.OfType<Button>().First().PerformClick());
 
             sync.Enviar("6");
-            Sync.Esperar(() => (finestra = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null);
-            Form missatge = finestra;
-            Fil.AlFil(missatge, () => missatge.Controls.OfType<Button>().First().PerformClick());
+            Sync.TancarMissatge();
             Sync.Esperar(() => !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"));
         }
     }

@@ -79,7 +79,7 @@ namespace ZalbeTix.Classes
 
                         // Si el fitxer comença amb ~ per ser un fitxer temporal o de backups de Word, no el guardem a Jalrotor
                         // També comprovem que la ruta no sigui una ruta tmp o TMP, que també serien fitxers temporals
-                        if (infoFitxer.Name[0] != '~' && infoFitxer.Name[0] != '_' && infoFitxer.Name[1] != '_' && !infoFitxer.Name.Contains('~') && !ruta.Contains('~') && Path.GetExtension(ruta) != "tmp" && Path.GetExtension(ruta) != "TMP" && !extensio.Contains(".ow"))
+                        if (infoFitxer.Name[0] != '~' && infoFitxer.Name[0] != '_' && (infoFitxer.Name.Length < 2 || infoFitxer.Name[1] != '_') && !infoFitxer.Name.Contains('~') && !ruta.Contains('~') && Path.GetExtension(ruta) != ".tmp" && Path.GetExtension(ruta) != ".TMP" && !extensio.Contains(".ow"))
                         {
                             Funcions.escriureLog("(guardarFitxer) El fitxer amb ruta " + ruta + " ha canviat");
                             System.Diagnostics.Debug.Print("El fitxer: " + ruta + " ha canviat");
@@ -89,6 +89,8 @@ namespace ZalbeTix.Classes
                             bool error = false;
                             do
                             {
+                                // Un fitxer esborrat entre intents no es torna a copiar
+                                error = false;
                                 string timestamp = Funcions.GetTimestamp(DateTime.Now);
                                 fitxerFinalTractar = ruta + ".ow" + timestamp;
 
@@ -102,7 +104,9 @@ namespace ZalbeTix.Classes
                                     }
                                     catch (Exception e)
                                     {
+                                        // El fitxer està bloquejat: esperem abans de tornar-ho a provar
                                         error = true;
+                                        System.Threading.Thread.Sleep(100);
                                     }
                                 }
                             } while (error);
@@ -189,7 +193,8 @@ namespace ZalbeTix.Classes
                 // Preparem el nom de les sobrecarregues del client per passar-li la ruta via POST
                 NameValueCollection outgoing = new NameValueCollection();
 
-                WebClient clientGuardarFitxer = new WebClient();
+                // El client és el del camp, el que cancel·la la notificació
+                clientGuardarFitxer = new WebClient();
 
                 // Configurem els events que saltaran durant la pujada
                 clientGuardarFitxer.UploadProgressChanged += new UploadProgressChangedEventHandler(client_UploadProgressChanged);
@@ -303,6 +308,7 @@ namespace ZalbeTix.Classes
                     bool error = false;
                     do
                     {
+                        error = false;
                         string timestamp = Funcions.GetTimestamp(DateTime.Now);
                         string fitxerCopia = fullPath + ".ow" + timestamp;
 
@@ -317,6 +323,7 @@ namespace ZalbeTix.Classes
                             catch (Exception e)
                             {
                                 error = true;
+                                System.Threading.Thread.Sleep(100);
                             }
                         }
 
@@ -379,7 +386,7 @@ namespace ZalbeTix.Classes
 
                                                 if (resultGuardarLocal == DialogResult.OK)
                                                 {
-                                                    System.IO.File.Copy(fitxerFinalTractar, savefiledialog1.FileName);
+                                                    System.IO.File.Copy(fitxerFinalTractar, savefiledialog1.FileName, true);
                                                 }
 
                                                 break;
@@ -569,6 +576,7 @@ namespace ZalbeTix.Classes
                 notificacioFitxerEscanejat.wcNotificacio.ExecuteScriptAsync("canviarTextMissatge('" + nomFitxerCodificat + "')");
 
                 // Configurem els events que saltaran durant la pujada
+                this.percentatgeActual = 0;
                 client.UploadProgressChanged += new UploadProgressChangedEventHandler(clientEscaner_UploadProgressChanged);
                 client.UploadFileCompleted += new UploadFileCompletedEventHandler(clientEscaner_UploadFileCompleted);
 
@@ -678,7 +686,7 @@ namespace ZalbeTix.Classes
             }
             catch (Exception)
             {
-
+                scannerOK = false;
             }
         }
 
@@ -697,9 +705,9 @@ namespace ZalbeTix.Classes
                     this.rutaPujarFitxersEscanejats = rutaPujarFitxersEscanejats;
                     _twain.Acquire();
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    Funcions.escriureLog("(escanejar) Excepcio: " + e.Message);
                 }
             }
             else
@@ -783,6 +791,7 @@ namespace ZalbeTix.Classes
             try
             {
                 System.Drawing.Image image = System.Drawing.Image.FromFile(rutaImatge);
+                image.Dispose();
                 iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(rutaImatge);
 
                 float percentatge = 0.0f;
@@ -808,7 +817,8 @@ namespace ZalbeTix.Classes
             }
             catch (System.Exception)
             {
-                return null;
+                // La imatge que no s'ha pogut afegir es deixa fora i el document continua
+                return doc;
             }
         }
     }

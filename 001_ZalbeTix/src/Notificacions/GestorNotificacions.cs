@@ -10,6 +10,7 @@ namespace ZalbeTix.Notificacions
         private int alsadaNotificacions = 100;
         private int margeBaixNotificacions = 10;
         private int margeDretNotificacions = 10;
+        private int darrerId = 0;
 
         public Notificacio crearNotificacio(int tipus, bool tancarAutomaticament)
         {
@@ -40,7 +41,7 @@ namespace ZalbeTix.Notificacions
 
                 Funcions.escriureLog("(crearNotificacio) Abans obtenir id per la notificacio");
 
-                nova.id = DateTime.Now.Millisecond;
+                nova.id = ++darrerId;
 
                 Funcions.escriureLog("(crearNotificacio) Abans afegir notificacio a la llista");
 

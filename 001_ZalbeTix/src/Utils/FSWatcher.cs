@@ -43,6 +43,10 @@ namespace ZalbeTix.Utils
                 if (!String.IsNullOrEmpty(this.watchPath))
                 {
                     Debug.Print("ESCOLTO QUE PASSA A LA CARPETA: " + this.watchPath);
+                    // El temporitzador existeix abans que els watchers puguin llançar cap esdeveniment
+                    changeNotifier = new System.Timers.Timer(200);
+                    changeNotifier.Elapsed += handleFileSystemChange;
+
                     subfolderWatcher = new FileSystemWatcher();
                     subfolderWatcher.Path = this.watchPath;
                     subfolderWatcher.IncludeSubdirectories = true;
@@ -60,9 +64,6 @@ namespace ZalbeTix.Utils
                     parentFolderWatcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.Size;
                     parentFolderWatcher.Changed += handleChangeEvent;
                     parentFolderWatcher.EnableRaisingEvents = true;
-
-                    changeNotifier = new System.Timers.Timer(200);
-                    changeNotifier.Elapsed += handleFileSystemChange;
 
                     return true;
                 }
@@ -87,6 +88,8 @@ namespace ZalbeTix.Utils
                 subfolderWatcher.Dispose();
                 subfolderWatcher = null;
 
+                changeNotifier.Dispose();
+
                 return true;
             }
             catch (Exception)
@@ -103,7 +106,7 @@ namespace ZalbeTix.Utils
             {
                 lock (lockThis)
                 {
-                    if (args.FullPath.StartsWith(watchPath))
+                    if ((args.FullPath + Path.DirectorySeparatorChar).StartsWith(watchPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
                     {
                         changeNotifier.Enabled = false;
                         if ((Path.GetExtension(args.FullPath) != ".tmp") && (Path.GetExtension(args.FullPath) != ".TMP") && (File.Exists(args.FullPath)))
@@ -175,7 +178,8 @@ namespace ZalbeTix.Utils
 
         private void processChanges()
         {
-            lock (processChangesLock)
+            // Les llistes es modifiquen sota el mateix bloqueig que fan servir els esdeveniments
+            lock (lockThis)
             {
                 try
                 {
@@ -356,7 +360,7 @@ namespace ZalbeTix.Utils
         {
             foreach (FSOPCreateVO create in this.createList)
             {
-                if (create.type == "file" && Path.GetExtension(create.path) == ".tmp")
+                if (create.type == "file" && (Path.GetExtension(create.path) == ".tmp" || Path.GetExtension(create.path) == ".TMP"))
                     return create;
             }
             return null;
