@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Awesomium.Core;
 using System.IO;
+using Newtonsoft.Json;
 
 namespace BridaRel
 {
@@ -61,8 +62,8 @@ namespace BridaRel
         {
             if (args.MethodName == "iniciarAplicacio")
             {
-                wcAccessosRapids.ExecuteJavascript("iniciarAplicacio('" + jalrotor.usuariJalrotor + "','" + jalrotor.contrasenyaJalrotor + "', '"
-                    + jalrotor.nomVenedor + "', '" + jalrotor.emailVenedor + "', " + codVenedor + ",'" + jalrotor.idioma + "');");
+                wcAccessosRapids.ExecuteJavascript("iniciarAplicacio(" + JsonConvert.ToString(jalrotor.usuariJalrotor, '\'') + "," + JsonConvert.ToString(jalrotor.contrasenyaJalrotor, '\'') + ", "
+                    + JsonConvert.ToString(jalrotor.nomVenedor, '\'') + ", " + JsonConvert.ToString(jalrotor.emailVenedor, '\'') + ", " + codVenedor + "," + JsonConvert.ToString(jalrotor.idioma, '\'') + ");");
             }
             else if (args.MethodName == "navegar")
             {

@@ -51,7 +51,7 @@ namespace BridaRel
             objDESCrypto.Padding = PaddingMode.Zeros;
 
             return System.Text.Encoding.UTF8.GetString(objDESCrypto.CreateDecryptor().
-                    TransformFinalBlock(Convert.FromBase64String(strString), 0, Convert.FromBase64String(strString).Length));
+                    TransformFinalBlock(Convert.FromBase64String(strString), 0, Convert.FromBase64String(strString).Length)).TrimEnd('\0');
         }
         #endregion
     }

@@ -18,4 +18,4 @@ namespace BridaRel{class CryptoAES
     public string Decrypt(string toDecrypt) {       byte[] keyArray = UTF8Encoding.UTF8.GetBytes(clauPrivada);        byte[] vectorArray = UTF8Encoding.UTF8.GetBytes(vector);
         byte[] toEncryptArray = System.Convert.FromBase64String(toDecrypt);        RijndaelManaged rDel = new RijndaelManaged();
         rDel.Key = keyArray;        rDel.IV = vectorArray;        rDel.Mode = CipherMode.CBC;        rDel.Padding = PaddingMode.Zeros;
-        ICryptoTransform cTransform = rDel.CreateDecryptor();        byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);        return UTF8Encoding.UTF8.GetString(resultArray);    }}}
+        ICryptoTransform cTransform = rDel.CreateDecryptor();        byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);        return UTF8Encoding.UTF8.GetString(resultArray).TrimEnd('\0');    }}}

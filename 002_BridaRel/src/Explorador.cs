@@ -10,6 +10,7 @@ using Awesomium.Windows.Forms;
 using Awesomium.Core;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 using System.IO.Pipes;
 using System.Management;
 
@@ -28,6 +29,7 @@ namespace BridaRel
         private Boolean consolaEnsenyada = false;
         private Boolean entornTest = false;
         private WebClient clientDescarregarFitxerObrir = new WebClient();
+        private String rutaFitxerObrir = "";
         private int permisos = 2;
         private Sobre finestraSobre = null;
         private Boolean scannerOK = true;
@@ -228,9 +230,9 @@ namespace BridaRel
 
                             String rutaEncriptada = Funcions.Base64Encode(rutaActual + Path.AltDirectorySeparatorChar + nomFitxer);
                             String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces +
-                                "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor +
-                                "&r=" + rutaEncriptada + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + 
-                                "&codiVenedor=" + jalrotor.codiVenedor + "&ract=" + Funcions.Base64Encode(objDades["ruta"] + "/" + objDades["nom"]);
+                                "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor) +
+                                "&r=" + Uri.EscapeDataString(rutaEncriptada) + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + 
+                                "&codiVenedor=" + jalrotor.codiVenedor + "&ract=" + Uri.EscapeDataString(Funcions.Base64Encode(objDades["ruta"] + "/" + objDades["nom"]));
 
                             WebClient clientDescarregar = new WebClient();
                             clientDescarregar.DownloadProgressChanged += new DownloadProgressChangedEventHandler(clientDescarregar_DownloadProgressChanged);
@@ -251,8 +253,8 @@ namespace BridaRel
 
                             String rutaEncriptada = Funcions.Base64Encode(rutaActual + Path.AltDirectorySeparatorChar + objDades["nom"].ToString());
                             String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + 
-                                "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor +
-                                "&r=" + rutaEncriptada + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + 
+                                "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor) +
+                                "&r=" + Uri.EscapeDataString(rutaEncriptada) + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + 
                                 "&codiVenedor=" + jalrotor.codiVenedor;
 
                             WebClient clientDescarregar = new WebClient();
@@ -528,7 +530,12 @@ namespace BridaRel
                 try
                 {
                     JSValue[] parameters = args.Arguments;
-                    System.Diagnostics.Process.Start(parameters[0].ToString());
+                    // Només s'obren enllaços web, mai un programa o un fitxer local
+                    Uri enllas;
+                    if (Uri.TryCreate(parameters[0].ToString(), UriKind.Absolute, out enllas) && (enllas.Scheme == Uri.UriSchemeHttp || enllas.Scheme == Uri.UriSchemeHttps))
+                    {
+                        System.Diagnostics.Process.Start(enllas.AbsoluteUri);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -551,7 +558,7 @@ namespace BridaRel
             {
                 try
                 {
-                    wcExplorador.ExecuteJavascript("iniciarAplicacio('" + jalrotor.usuariJalrotor + "','" + jalrotor.contrasenyaJalrotor + "','" + rutaInicial + "', " + permisos + ", '" + jalrotor.nomVenedor + "', '" + jalrotor.emailVenedor + "', " + jalrotor.codiVenedor + ",'" + jalrotor.idioma + "', '" + esAccesRapid + "');");
+                    wcExplorador.ExecuteJavascript("iniciarAplicacio(" + JsonConvert.ToString(jalrotor.usuariJalrotor, '\'') + "," + JsonConvert.ToString(jalrotor.contrasenyaJalrotor, '\'') + "," + JsonConvert.ToString(rutaInicial, '\'') + ", " + permisos + ", " + JsonConvert.ToString(jalrotor.nomVenedor, '\'') + ", " + JsonConvert.ToString(jalrotor.emailVenedor, '\'') + ", " + jalrotor.codiVenedor + "," + JsonConvert.ToString(jalrotor.idioma, '\'') + ", '" + esAccesRapid + "');");
                 }
                 catch (Exception e)
                 {
@@ -663,7 +670,7 @@ namespace BridaRel
                     if (Funcions.esFitxerStream(objDades["ext"].ToString()))
                     {
                         String rutaEncriptada = Funcions.Base64Encode(rutaActual + Path.AltDirectorySeparatorChar + objDades["nom"].ToString());
-                        String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor + "&r=" + rutaEncriptada + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + "&codiVenedor=" + jalrotor.codiVenedor;
+                        String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor) + "&r=" + Uri.EscapeDataString(rutaEncriptada) + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + "&codiVenedor=" + jalrotor.codiVenedor;
                         System.Diagnostics.Process.Start("wmplayer", urlDownload);
                     }
                     else
@@ -725,7 +732,7 @@ namespace BridaRel
                                 String[] arrValorsFitxer = resultat.Split('|');
                                 int entDateCreatedTimestampWeb = 0;
                                 int entDateModifiedTimestampWeb = 0;
-                                int entLongFileSizeWeb = 0;
+                                long entLongFileSizeWeb = 0;
                                 int entDateAccessedTimestampWeb = 0;
                                 String md5web = "";
 
@@ -733,8 +740,9 @@ namespace BridaRel
                                 {
                                     entDateCreatedTimestampWeb = Int32.Parse(arrValorsFitxer[0]);
                                     entDateModifiedTimestampWeb = Int32.Parse(arrValorsFitxer[1]);
-                                    entLongFileSizeWeb = Int32.Parse(arrValorsFitxer[2]);
-                                    entDateAccessedTimestampWeb = Int32.Parse(arrValorsFitxer[3]);
+                                    // El servidor respon creació|modificació|accés|mida|md5
+                                    entLongFileSizeWeb = Int64.Parse(arrValorsFitxer[3]);
+                                    entDateAccessedTimestampWeb = Int32.Parse(arrValorsFitxer[2]);
                                     md5web = arrValorsFitxer[4];
                                 }
                                 else
@@ -777,7 +785,7 @@ namespace BridaRel
                 {
                     // FITXER NO EXISTEIX
                     this.Invoke(new Action(() => {
-                        String command = "var not = new Notificacions(); not.crearNotContingut('" + Traduccions.obtenirTraduccio("app.nativa.errorFitxerNoExisteix").Replace("%1", objDades["nom"].ToString()) + "', {codiIcona: 'fa-exclamation-triangle'});";
+                        String command = "var not = new Notificacions(); not.crearNotContingut('" + Traduccions.obtenirTraduccio("app.nativa.errorFitxerNoExisteix").Replace("%1", PujadaFitxers.textPerScript(objDades["nom"].ToString())) + "', {codiIcona: 'fa-exclamation-triangle'});";
                         this.wcExplorador.ExecuteJavascript(command);
                     }));
                 }
@@ -803,7 +811,7 @@ namespace BridaRel
                 clientDescarregarFitxerObrir = new WebClient();
 
                 String rutaEncriptada = Funcions.Base64Encode(rutaActual + Path.AltDirectorySeparatorChar + nomFitxer);
-                String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor + "&r=" + rutaEncriptada + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + "&codiVenedor=" + jalrotor.codiVenedor;
+                String urlDownload = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/descarregar&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor) + "&r=" + Uri.EscapeDataString(rutaEncriptada) + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + "&codiVenedor=" + jalrotor.codiVenedor;
 
                 clientDescarregarFitxerObrir.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
                 clientDescarregarFitxerObrir.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
@@ -813,11 +821,14 @@ namespace BridaRel
                     System.IO.Directory.CreateDirectory(rutaTempJalrotor);
                 }
                 Uri fitxerCarpetaTemporalUri = new Uri(rutaTempJalrotor + Path.DirectorySeparatorChar + nomFitxer);
-                if (System.IO.File.Exists(fitxerCarpetaTemporalUri.ToString()))
+                if (System.IO.File.Exists(fitxerCarpetaTemporalUri.LocalPath))
                 {
-                    System.IO.File.Delete(fitxerCarpetaTemporalUri.ToString());
+                    System.IO.File.SetAttributes(fitxerCarpetaTemporalUri.LocalPath, FileAttributes.Normal);
+                    System.IO.File.Delete(fitxerCarpetaTemporalUri.LocalPath);
                 }                
 
+                // La ruta del servidor és la de l'element que s'obre, encara que l'usuari navegui mentre es descarrega
+                this.rutaFitxerObrir = rutaActual + "/" + nomFitxer;
                 this.wcExplorador.ExecuteJavascript("iniciarObrirFitxer('" + Funcions.Base64Encode(nomFitxer) + "')");
                 clientDescarregarFitxerObrir.DownloadFileAsync(new Uri(urlDownload), rutaTempJalrotor + Path.DirectorySeparatorChar + nomFitxer, rutaTempJalrotor + Path.DirectorySeparatorChar + nomFitxer);
             }
@@ -866,7 +877,7 @@ namespace BridaRel
 
                 // obtenim la ruta actual de l'jalrotor
                 String rutaActual = "";
-                rutaActual = (String)wcExplorador.ExecuteJavascriptWithResult("obtenirRutaActual()") + "/" + nomFitxer;
+                rutaActual = this.rutaFitxerObrir;
                 try
                 {
                     this.Invoke(new Action(() => {
@@ -876,6 +887,11 @@ namespace BridaRel
                 catch (Exception erNotif)
                 {
                     MessageBox.Show("Error notif: " + erNotif.Message);
+                }
+                // Una descàrrega cancel·lada o fallida no s'obre ni es registra
+                if (e.Cancelled || e.Error != null)
+                {
+                    return;
                 }
                 try
                 {

@@ -101,8 +101,10 @@ namespace BridaRel
                     System.IO.Directory.CreateDirectory(rutaCarpetaDesti);
                 }
 
-                ZipFile zFitxer = ZipFile.Read(rutaZip);
-                zFitxer.ExtractAll(rutaCarpetaDesti);
+                using (ZipFile zFitxer = ZipFile.Read(rutaZip))
+                {
+                    zFitxer.ExtractAll(rutaCarpetaDesti);
+                }
 
                 this.actualitzant = false;
                 this.actualitzat = true;

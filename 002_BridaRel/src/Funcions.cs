@@ -86,10 +86,12 @@ namespace BridaRel
             try
             {
 
-                FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                MD5 md5 = new MD5CryptoServiceProvider();
-                byte[] retVal = md5.ComputeHash(file);
-                file.Close();
+                byte[] retVal;
+                using (FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    MD5 md5 = new MD5CryptoServiceProvider();
+                    retVal = md5.ComputeHash(file);
+                }
 
                 StringBuilder sb = new StringBuilder();
                 for (int i = 0; i < retVal.Length; i++)
@@ -265,8 +267,9 @@ namespace BridaRel
         {
             if (timestampGravat != String.Empty)
             {
-                Int64 timestampGravatInt = Convert.ToInt64(timestampGravat);
-                Int64 timestampNou = Convert.ToInt64(Funcions.GetTimestamp(DateTime.Now));
+                // Els timestamps són dates (yyyyMMddHHmmssffff): es comparen en deumil·lèsimes de segon
+                Int64 timestampGravatInt = DateTime.ParseExact(timestampGravat, "yyyyMMddHHmmssffff", System.Globalization.CultureInfo.InvariantCulture).Ticks / 1000;
+                Int64 timestampNou = DateTime.Now.Ticks / 1000;
 
                 if (timestampNou != timestampGravatInt)
                 {

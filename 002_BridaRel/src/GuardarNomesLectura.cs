@@ -53,6 +53,7 @@ namespace BridaRel
                 {
                     System.IO.File.Copy(rutaLocalFitxerObert, guardar.FileName, true);
                 }
+                guardar.Dispose();
 
                 this.Close();
             }));

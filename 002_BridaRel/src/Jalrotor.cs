@@ -142,10 +142,6 @@ namespace BridaRel
                 parameters["u"] = usuari;
                 parameters["ps"] = contrasenya;
 
-                //Per tenir la contraseńa enregistrada per quan la vulgui desencriptar.
-                Application.UserAppDataRegistry.SetValue(usuari, contrasenya);
-
-
                 byte[] response = wc.UploadValues(ruta, "POST", parameters);
 
                 //Obtenim la resposta (la rutaarrel0 de l'usuari específic o bé -1 si no existeix).
@@ -159,6 +155,9 @@ namespace BridaRel
                     //Guardem l'usuari i la contraserańa
                     this.usuariJalrotor = usuari;
                     this.contrasenyaJalrotor = contrasenya;
+
+                    //Per tenir la contraseńa enregistrada per quan la vulgui desencriptar, només si és vàlida.
+                    Application.UserAppDataRegistry.SetValue(usuari, contrasenya);
 
                     return true;
                 }
@@ -550,7 +549,7 @@ namespace BridaRel
 
 
 
-                string url = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginUpdate + "/obtenirVersio&u=" + usuariJalrotor + "&ps=" + contrasenyaJalrotor + "&ver=" + versioJalrotor + "&nomVenedor=" + Funcions.Base64Encode(nomVenedor) + "&codiVenedor=" + codiVenedor;
+                string url = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginUpdate + "/obtenirVersio&u=" + usuariJalrotor + "&ps=" + Uri.EscapeDataString(contrasenyaJalrotor) + "&ver=" + versioJalrotor + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(nomVenedor)) + "&codiVenedor=" + codiVenedor;
                 WebClient wClient = new WebClient();
                 string versio = wClient.DownloadString(url);
 
@@ -570,6 +569,15 @@ namespace BridaRel
 
 
                 int versioActualNum = Convert.ToInt32(versioActual);
+
+                //Es comparen part a part: 1.0.0.10 és més nova que 1.0.0.9
+                string[] partsServidor = versioServidor.Split('.'), partsActual = versioJalrotor.Split('.');
+                for (int i = 0; i < Math.Max(partsServidor.Length, partsActual.Length); i++)
+                {
+                    versioServidorNum = i < partsServidor.Length ? Convert.ToInt32(partsServidor[i]) : 0;
+                    versioActualNum = i < partsActual.Length ? Convert.ToInt32(partsActual[i]) : 0;
+                    if (versioServidorNum != versioActualNum) break;
+                }
 
 
 

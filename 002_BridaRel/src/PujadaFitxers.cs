@@ -103,7 +103,11 @@ namespace BridaRel
                         {
                             recorrerDirectori(elementCarpeta.rutaLocalCarpeta, elementCarpeta.rutaServidor, elementCarpeta.rutaLocalCarpeta, elementCarpeta.accio, null); // Recorrem la carpeta en 1
                         }
-                        
+                        // Una carpeta sense fitxers no inicia cap pujada: seguim amb el següent element
+                        if (!pujadaIniciada)
+                        {
+                            procesarElementsInici();
+                        }
                     }
                     else // Si l'element és un fitxer, el pujam
                     {
@@ -145,7 +149,10 @@ namespace BridaRel
                         {
                             recorrerDirectori(elementCarpeta.rutaLocalCarpeta, elementCarpeta.rutaServidor, elementCarpeta.rutaLocalCarpeta, elementCarpeta.accio, null); // Recorrem la carpeta en 1
                         }
-                        
+                        if (!pujadaIniciada)
+                        {
+                            procesarSeguentElement();
+                        }
                     }
                     else // Si l'element és un fitxer, el pujam
                     {
@@ -267,7 +274,7 @@ namespace BridaRel
                 client.Headers.Add(parametresDesti);
 
                 // Comencem a pujar el fitxer
-                client.UploadFileAsync(new Uri(Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/pujar" + "&u=" + this.jalrotor.usuariJalrotor + "&ps=" + this.jalrotor.contrasenyaJalrotor + "&nomVenedor=" + Funcions.Base64Encode(this.jalrotor.nomVenedor) + "&codiVenedor=" + this.jalrotor.codiVenedor), element.rutaLocalFitxer);
+                client.UploadFileAsync(new Uri(Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/pujar" + "&u=" + this.jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(this.jalrotor.contrasenyaJalrotor) + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(this.jalrotor.nomVenedor)) + "&codiVenedor=" + this.jalrotor.codiVenedor), element.rutaLocalFitxer);
             }
             catch (Exception ex)
             {
@@ -317,6 +324,7 @@ namespace BridaRel
                             elementFitxer = new ElementFitxer(rutaLocalFitxer, nomFitxer, null, rutaActual, accioConflicte);
                             elementsPujar.Add(elementFitxer);
                         }
+                        formulariConflicte.Dispose();
                     }
                 }
                 else
@@ -398,6 +406,7 @@ namespace BridaRel
                             elementCarpeta = new ElementCarpeta(rutaLocalCarpeta, nomCarpeta, rutaActual, accio);
                             elementsPujar.Add(elementCarpeta);
                         }
+                        formulariConflicte.Dispose();
                     }
                 }else
                 {
@@ -472,6 +481,7 @@ namespace BridaRel
                     {
                         this.controlExplorador.BeginInvoke(new Action(() => controlExplorador.ExecuteJavascript("acabarPujarFitxer()")));
                         this.pujadaIniciada = false;
+                        this.notificacioCreada = false;
                     }
                     else
                     {
@@ -498,6 +508,7 @@ namespace BridaRel
                 elementsPujar.Clear();
                 this.client.CancelAsync();
                 this.pujadaIniciada = false;
+                this.notificacioCreada = false;
                 this.controlExplorador.BeginInvoke(new Action(() => controlExplorador.ExecuteJavascript("acabarPujarFitxer()")));
             }
             catch (Exception ex)
@@ -568,6 +579,7 @@ namespace BridaRel
 
                     elementsPujar.Clear();
                     pujadaIniciada = false;
+                    notificacioCreada = false;
                 }
                 else
                 {
@@ -578,12 +590,27 @@ namespace BridaRel
 
                     elementsPujar.Clear();
                     pujadaIniciada = false;
+                    notificacioCreada = false;
                 }
 
             }
             catch (Exception ex)
             {
                 Funcions.capturarExcepcio(ex);
+                // Una pujada cancel·lada o fallida no té resultat: la cua continua, o s'acaba si és buida,
+                // llevat que una cancel·lació ja hagi iniciat la següent amb un client nou
+                if (sender == client)
+                {
+                    if (elementsPujar.Count > 0)
+                    {
+                        procesarSeguentElement();
+                    }
+                    else
+                    {
+                        this.controlExplorador.BeginInvoke(new Action(() => controlExplorador.ExecuteJavascript("acabarPujarFitxer()")));
+                        notificacioCreada = false;
+                    }
+                }
             }
         }
         #endregion
@@ -593,7 +620,7 @@ namespace BridaRel
         /// </summary>
         /// <param name="text">Text a mostrar</param>
         /// <returns>Text codificat</returns>
-        private static string textPerScript(string text)
+        internal static string textPerScript(string text)
         {
             string codificat = WebUtility.HtmlEncode(text ?? "");
             StringBuilder sb = new StringBuilder();

@@ -231,7 +231,10 @@ namespace BridaRel.Tests
             Assert.Equal(manager.usuari, manager.jalrotor.usuariJalrotor);
             Jalrotor altre = new Jalrotor();
             Assert.False(altre.validarUsuariContrasenya("usuari2", "dolenta"));
-            Assert.False(altre.validarUsuariContrasenya("ningu", "secret2"));
+            string ningu = "ningu" + Guid.NewGuid().ToString("N");
+            Assert.False(altre.validarUsuariContrasenya(ningu, "secret2"));
+            // A password the server refused is not kept.
+            Assert.Null(Application.UserAppDataRegistry.GetValue(Funcions.calcularHashMD5(ningu)));
         }
 
         [Fact]
@@ -257,6 +260,19 @@ namespace BridaRel.Tests
             Assert.Equal("/docs", ruta);
             Assert.Equal("JalroTor /docs", manager.Cridar(explorador, "obtenirNomFinestra"));
             Assert.Equal("Cancel·lar", manager.Cridar(explorador, "obtenirTraduccio", "app.nativa.cancelar"));
+
+            // A seller's name with an apostrophe reaches the page's script whole.
+            manager.ALaUI(() => manager.jalrotor.canviarVenedor(7, "Venedor d'Olot", "venedor@example.com"));
+            try
+            {
+                explorador = manager.Explorador("/docs/olot");
+                manager.ALaUI(() => ruta = (string)explorador.wcExplorador.ExecuteJavascriptWithResult("obtenirRutaActual()"));
+                Assert.Equal("/docs/olot", ruta);
+            }
+            finally
+            {
+                manager.ALaUI(() => manager.jalrotor.canviarVenedor(7, "Venedor", "venedor@example.com"));
+            }
         }
 
         [Fact]
@@ -266,7 +282,12 @@ namespace BridaRel.Tests
             File.WriteAllText(manager.Servidor("docs/obert.txt"), "v1");
             Explorador explorador = manager.Explorador("/docs");
 
-            manager.IniciarCrida(explorador, "obrirFitxer", "{\"nom\":\"obert.txt\",\"ext\":\"txt\",\"ruta\":\"/docs\"}", "/docs");
+            // The user goes to another folder while the file downloads: the file is still the one in /docs.
+            manager.Iniciar(() =>
+            {
+                explorador.wcExplorador.CreateGlobalJavascriptObject("objecteNatiu").Invoke("obrirFitxer", "{\"nom\":\"obert.txt\",\"ext\":\"txt\",\"ruta\":\"/docs\"}", "/docs");
+                explorador.wcExplorador.ExecuteJavascript("document.getElementById('rutaActual').value = '/altra'");
+            });
 
             string temporal = Path.Combine(Path.GetTempPath(), Constants.nomCarpetaTempJalrotor, manager.usuari, "docs", "obert.txt");
             Manager.Esperar(() => Manager.Scripts(explorador.wcExplorador).Any(s => s.StartsWith("acabarObrirFitxer(")));
@@ -350,6 +371,13 @@ namespace BridaRel.Tests
             manager.ALaUI(() => enllas = Clipboard.GetText());
             Assert.Equal("http://127.0.0.1/enllas", enllas);
 
+            // A shared link that is not a web address runs nothing.
+            string programa = manager.Local("programa.sh", "#!/bin/sh\ntouch " + manager.Local("executat", "") + ".nou\n");
+            Process.Start("chmod", "+x " + programa).WaitForExit();
+            manager.Cridar(explorador, "obrirEnllasCompartitExplorador", programa);
+            Thread.Sleep(1000);
+            Assert.False(File.Exists(Path.Combine(manager.local, "executat.nou")));
+
             MethodInfo teclaPremuda = typeof(Explorador).GetMethod("Explorador_KeyDown", BindingFlags.Instance | BindingFlags.NonPublic);
             manager.ALaUI(() =>
             {
@@ -422,6 +450,13 @@ namespace BridaRel.Tests
             File.Delete(Path.Combine(manager.rutaManager, Constants.nomFitxerActualitzacions));
             try
             {
+                // 0.10.0.1 is older than the library's 1.0.0.0: no update is offered.
+                File.WriteAllText(Path.Combine(manager.dades, "versio.txt"), "0.10.0.1");
+                manager.ALaUI(() => manager.jalrotor.navegar("/antiga", 2, "Antiga"));
+                Assert.Empty(Application.OpenForms.OfType<FinestraActualitzar>());
+                Manager.Finestra<Explorador>(e => e.rutaInicial == "/antiga");
+                File.WriteAllText(Path.Combine(manager.dades, "versio.txt"), "9.9.9.9");
+
                 IAsyncResult navegacio = manager.Iniciar(() => manager.jalrotor.navegar("/actualitzada", 2, "Actualitzada"));
                 FinestraActualitzar finestra = Manager.Finestra<FinestraActualitzar>();
                 Manager.Clicar(finestra, "btActualitzar");

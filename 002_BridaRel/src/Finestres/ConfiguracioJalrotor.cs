@@ -56,11 +56,12 @@ namespace BridaRel.Finestres
                     wcConfiguracio.BrowserSettings.TextAreaResizeDisabled = true;
                     wcConfiguracio.BrowserSettings.ApplicationCacheDisabled = true;
                     
-                    this.Controls.Add(wcConfiguracio);
-
+                    // L'objecte es registra abans que el navegador es creï en afegir-lo al formulari
                     wcConfiguracio.RegisterJsObject("objecteNatiu", this);
 
                     wcConfiguracio.FrameLoadEnd += wcConfiguracio_FrameLoadEnd;
+
+                    this.Controls.Add(wcConfiguracio);
                 }
                 else
                 {
@@ -79,8 +80,8 @@ namespace BridaRel.Finestres
 
         public void guardarConfiguracioEfac(string efacHabilitat, string urlEmpresa, string urlPortal)
         {
-            string url = Constants.urlApiv3 + '/' + Constants.pluginConfig + "/guardarConfig&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor 
-                + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + "&codiVenedor=" + jalrotor.codiVenedor;
+            string url = Constants.urlApiv3 + '/' + Constants.pluginConfig + "/guardarConfig&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor) 
+                + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + "&codiVenedor=" + jalrotor.codiVenedor;
             WebClient wc = new WebClient();
             wc.UploadValuesCompleted += new UploadValuesCompletedEventHandler(wcConfig_UploadValuesCompleted);
             NameValueCollection parametres = new NameValueCollection();
@@ -96,7 +97,7 @@ namespace BridaRel.Finestres
             {
                 string resultat = Encoding.UTF8.GetString(e.Result);
                 Debug.Print("Resultat de la peticio: " + resultat);
-                wcConfiguracio.ExecuteScriptAsync("configuracioGuardada('" + resultat + "')");
+                wcConfiguracio.ExecuteScriptAsync("configuracioGuardada(" + JsonConvert.ToString(resultat, '\'') + ")");
             }
             catch (Exception ex)
             {
@@ -111,8 +112,8 @@ namespace BridaRel.Finestres
 
         public void obrirConfigEfac()
         {
-            string url = Constants.urlApiv3 + '/' + Constants.pluginConfig + "/obtenirConfig&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor
-                + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + "&codiVenedor=" + jalrotor.codiVenedor;
+            string url = Constants.urlApiv3 + '/' + Constants.pluginConfig + "/obtenirConfig&u=" + jalrotor.usuariJalrotor + "&ps=" + Uri.EscapeDataString(jalrotor.contrasenyaJalrotor)
+                + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(jalrotor.nomVenedor)) + "&codiVenedor=" + jalrotor.codiVenedor;
             WebClient wc = new WebClient();
             wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler(wcObtenirConfig_DownloadDataCompleted);
             wc.DownloadDataAsync(new Uri(url));
@@ -120,8 +121,15 @@ namespace BridaRel.Finestres
 
         private void wcObtenirConfig_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
-            string resultat = Encoding.UTF8.GetString(e.Result);
-            object config = JsonConvert.DeserializeObject(resultat);
+            try
+            {
+                string resultat = Encoding.UTF8.GetString(e.Result);
+                object config = JsonConvert.DeserializeObject(resultat);
+            }
+            catch (Exception ex)
+            {
+                Funcions.capturarExcepcio(ex);
+            }
         }
 
         protected override void Dispose(bool disposing)

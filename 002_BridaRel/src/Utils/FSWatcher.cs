@@ -50,6 +50,10 @@ namespace BridaRel.Utils
                 if (!String.IsNullOrEmpty(this.watchPath))
                 {
                     Debug.Print("ESCOLTO QUE PASSA A LA CARPETA: " + this.watchPath);
+                    // El temporitzador existeix abans que els watchers puguin llançar cap esdeveniment
+                    changeNotifier = new System.Timers.Timer(200);
+                    changeNotifier.Elapsed += handleFileSystemChange;
+
                     subfolderWatcher = new FileSystemWatcher();
                     subfolderWatcher.Path = this.watchPath;
                     subfolderWatcher.IncludeSubdirectories = true;
@@ -67,9 +71,6 @@ namespace BridaRel.Utils
                     parentFolderWatcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.Size;
                     parentFolderWatcher.Changed += handleChangeEvent;
                     parentFolderWatcher.EnableRaisingEvents = true;
-
-                    changeNotifier = new System.Timers.Timer(200);
-                    changeNotifier.Elapsed += handleFileSystemChange;
 
                     return true;
                 }
@@ -94,6 +95,8 @@ namespace BridaRel.Utils
                 subfolderWatcher.Dispose();
                 subfolderWatcher = null;
 
+                changeNotifier.Dispose();
+
                 return true;
             }
             catch (Exception)
@@ -110,7 +113,7 @@ namespace BridaRel.Utils
             {
                 lock (lockThis)
                 {
-                    if (args.FullPath.StartsWith(watchPath))
+                    if ((args.FullPath + Path.DirectorySeparatorChar).StartsWith(watchPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
                     {
                         changeNotifier.Enabled = false;
                         if ((Path.GetExtension(args.FullPath) != ".tmp") && (Path.GetExtension(args.FullPath) != ".TMP") && (File.Exists(args.FullPath)))
@@ -182,7 +185,8 @@ namespace BridaRel.Utils
 
         private void processChanges()
         {
-            lock (processChangesLock)
+            // Les llistes es modifiquen sota el mateix bloqueig que fan servir els esdeveniments
+            lock (lockThis)
             {
                 try
                 {
@@ -397,7 +401,7 @@ namespace BridaRel.Utils
         {
             foreach (FSOPCreateVO create in this.createList)
             {
-                if (create.type == "file" && Path.GetExtension(create.path) == ".tmp")
+                if (create.type == "file" && (Path.GetExtension(create.path) == ".tmp" || Path.GetExtension(create.path) == ".TMP"))
                     return create;
             }
             return null;
