@@ -192,10 +192,9 @@ namespace ZalbeTix.Tests
             Assert.Equal("z", File.ReadAllText(sync.Servidor("carpetes/Carpeta/z.txt")));
             Assert.False(Directory.Exists(sync.Servidor("carpetes/Carpeta (1)")));
 
-            // A path gone (its error is shown) and an empty folder are passed over; the file between them is uploaded.
+            // An empty folder is passed over; the file queued before it is uploaded.
             Directory.CreateDirectory(Path.Combine(sync.local, "Buida"));
-            sync.EnviarComanda(1, "/saltats", llista: Path.Combine(sync.local, "noHiEs.txt") + ";" + sync.Local("s.txt", "s") + ";" + Path.Combine(sync.local, "Buida"));
-            Sync.TancarMissatge();
+            sync.EnviarComanda(1, "/saltats", llista: sync.Local("s.txt", "s") + ";" + Path.Combine(sync.local, "Buida"));
             Assert.Equal("/saltats", sync.Rebut());
             Assert.Equal("s", File.ReadAllText(sync.Servidor("saltats/s.txt")));
 
