@@ -556,21 +556,9 @@ namespace BridaRel
 
                 var versioServidor = versio;
 
-                //Convertir a numero per comprar versions
-                versio = versio.ToString().Replace(".", string.Empty);
-
-
-                int versioServidorNum = Convert.ToInt32(versio);
-
-
-
-                //Convertir a numero per comprar versions
-                string versioActual = versioJalrotor.ToString().Replace(".", string.Empty);
-
-
-                int versioActualNum = Convert.ToInt32(versioActual);
-
-                //Es comparen part a part: 1.0.0.10 és més nova que 1.0.0.9
+                //Es comparen part a part, com a números: 1.0.0.10 és més nova que 1.0.0.9
+                int versioServidorNum = 0;
+                int versioActualNum = 0;
                 string[] partsServidor = versioServidor.Split('.'), partsActual = versioJalrotor.Split('.');
                 for (int i = 0; i < Math.Max(partsServidor.Length, partsActual.Length); i++)
                 {
