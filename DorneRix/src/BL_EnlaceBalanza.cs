@@ -125,7 +125,7 @@ namespace DorneRix
                 {
                     // Errors from the command are recorded here and reported as "Error1" by
                     // CompruebaErrores.
-                    _sError = e.Message.ToString();
+                    _sError = e.Message;
                     CompruebaRespuesta(sPeticion);
                 }                
             }            
@@ -300,7 +300,7 @@ namespace DorneRix
             bool bSeguir = true;
             try
             {
-                bSeguir = _controlBalanza.DisplayPCEnviarDescripcionArticulo(Convert.ToString(sDatos[0]));
+                bSeguir = _controlBalanza.DisplayPCEnviarDescripcionArticulo(sDatos[0]);
                 if (bSeguir)
                 {
                     // The price is sent only if the description was accepted.
@@ -334,7 +334,7 @@ namespace DorneRix
                 }
                 if (bSeguir)
                 {
-                    _controlBalanza.DisplayPCEnviarDescripcionArticulo(Convert.ToString(sDatos[1]));
+                    _controlBalanza.DisplayPCEnviarDescripcionArticulo(sDatos[1]);
                 }
                 if (bSeguir)
                 {
@@ -365,7 +365,7 @@ namespace DorneRix
                 }
                 if (bSeguir)
                 {
-                    _controlBalanza.DisplayPCEnviarDescripcionArticulo(Convert.ToString(sDatos[1]));
+                    _controlBalanza.DisplayPCEnviarDescripcionArticulo(sDatos[1]);
                 }
                 if (bSeguir)
                 {
@@ -386,13 +386,13 @@ namespace DorneRix
             string[] sDatos = valor.Split('|');
             try
             {
-                _controlBalanza.DisplayAzulMostrarTotalYCambio(Convert.ToString(sDatos[0]), (Single)Convert.ToDouble(sDatos[1]),
-                                                               Convert.ToString(sDatos[2]), (Single)Convert.ToDouble(sDatos[3]),
-                                                               Convert.ToString(sDatos[4]));
+                _controlBalanza.DisplayAzulMostrarTotalYCambio(sDatos[0], (Single)Convert.ToDouble(sDatos[1]),
+                                                               sDatos[2], (Single)Convert.ToDouble(sDatos[3]),
+                                                               sDatos[4]);
             }
             catch (Exception exc)
             {
-                _sError = exc.Message.ToString();
+                _sError = exc.Message;
             }
         }
         
@@ -406,14 +406,14 @@ namespace DorneRix
             string[] sDatos = valor.Split('|');
             try
             {
-                if (_controlBalanza.ImprimirFicheroTexto(Convert.ToString(sDatos[0]), Convert.ToInt16(sDatos[1])))
+                if (_controlBalanza.ImprimirFicheroTexto(sDatos[0], Convert.ToInt16(sDatos[1])))
                 {
                     _controlBalanza.ImpresoraFeed(Convert.ToInt16(sDatos[2]));
                 }                
             }
             catch (Exception exc)
             {
-                _sError = exc.Message.ToString();
+                _sError = exc.Message;
             }
         }
 
@@ -424,14 +424,14 @@ namespace DorneRix
             {
                 // The argument has the form "file|n". After a successful print, a fixed feed of 20
                 // always follows.
-                if (_controlBalanza.ImprimirBitmap(Convert.ToString(sDatos[0]), Convert.ToInt16(sDatos[1])))
+                if (_controlBalanza.ImprimirBitmap(sDatos[0], Convert.ToInt16(sDatos[1])))
                 {
                     _controlBalanza.ImpresoraFeed(20);
                 }
             }
             catch (Exception exc)
             {
-                _sError = exc.Message.ToString();
+                _sError = exc.Message;
             }
         }
 
@@ -444,7 +444,7 @@ namespace DorneRix
             }
             catch (Exception exc)
             {
-                _sError = exc.Message.ToString();
+                _sError = exc.Message;
             }
         }
 
@@ -468,7 +468,7 @@ namespace DorneRix
             }
             catch (Exception e)
             {
-                _sError = e.Message.ToString();
+                _sError = e.Message;
             }
         }
     }

@@ -138,7 +138,7 @@ namespace DorneRix
                 {
                     if (HW.HardwarePath != null)
                     {
-                        ss = HW.ServiceObjectName.ToString();
+                        ss = HW.ServiceObjectName;
                         if (ss.ToUpper() == "DIBAL SCALE")
                         {
                             _myDevice = HW;
@@ -154,7 +154,7 @@ namespace DorneRix
                 {
                     try
                     {
-                        ss = _myDevice.ServiceObjectName.ToString();
+                        ss = _myDevice.ServiceObjectName;
                         if (ss.ToUpper() == "DIBAL SCALE")
                         {
                             _posDevice = (PosCommon)_posExplorer.CreateInstance(_myDevice);
@@ -175,7 +175,7 @@ namespace DorneRix
                     }
                     catch (Exception ex)
                     {
-                        _mensajeError = ex.Message.ToString();
+                        _mensajeError = ex.Message;
                     }
                     // Both are cleared so that _myDevice is null when the printer search below
                     // starts; its null check is what reports a missing printer. The open scale
@@ -195,7 +195,7 @@ namespace DorneRix
                     {
                         if (HW.HardwarePath != null)
                         {
-                            ss = HW.ServiceObjectName.ToString();
+                            ss = HW.ServiceObjectName;
                             if (ss.ToUpper() == "DIBAL POSPRINTER")
                             {
                                 _myDevice = HW;
@@ -211,7 +211,7 @@ namespace DorneRix
                     {
                         try
                         {
-                            ss = _myDevice.ServiceObjectName.ToString();
+                            ss = _myDevice.ServiceObjectName;
                             if (ss.ToUpper() == "DIBAL POSPRINTER")
                             {
                                 _posDevice = (PosCommon)_posExplorer.CreateInstance(_myDevice);
@@ -227,7 +227,7 @@ namespace DorneRix
                         }
                         catch (Exception ex)
                         {
-                            _mensajeError = ex.Message.ToString();
+                            _mensajeError = ex.Message;
                         }
                     }
                     _posDevice = null;
@@ -263,7 +263,7 @@ namespace DorneRix
                         }
                         catch (Exception ex)
                         {
-                            _mensajeError = ex.Message.ToString() + " PosPrinter - Close";
+                            _mensajeError = ex.Message + " PosPrinter - Close";
                         }
                     }
                 }
@@ -271,7 +271,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
                 return false;
             }
         }
@@ -287,7 +287,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "MostrarDisplayPCArticulo";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -308,7 +308,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "MostrarDisplayPCMensaje";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -335,16 +335,16 @@ namespace DorneRix
                 {
                     return true;
                 }
-                _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.VENTA_UNITARIOS_MODO), Convert.ToInt32(Valor), null);
+                _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.VENTA_UNITARIOS_MODO), Valor, null);
                 // The cache changes only after the scale accepted the command, so a failed send is
                 // retried on the next call.
-                _bDisplayPeso = (Valor == 1) ? true : false;
+                _bDisplayPeso = Valor == 1;
                 return true;
             }
             catch (Exception ex)
             {
                 _ultimaOperacion = "EnviaComportamientoArticulo";
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
                 return false;
             }
         }
@@ -363,7 +363,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "MostrarMensajeDisplayPCAndDisplayAzul";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -384,7 +384,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "DisplayPCOcultar";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -418,7 +418,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "DisplayPCMostrarPrecioArticulo " + Convert.ToString(Precio);
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -440,7 +440,7 @@ namespace DorneRix
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "DisplayPCEnviarDescripcionArticulo";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -458,13 +458,13 @@ namespace DorneRix
                     // Sets the window text size to 30 and the text, but does not make the window
                     // visible; MostrarDisplayPCMensaje does that.
                     _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.PARAMETROS_MENSAJE_BLOQUEANTE), Convert.ToInt32(ValoresScaleDIO_PARAMETROS_MENSAJE_BLOQUEANTE.TAMANYO_EN_VENTANA), 30);
-                    _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.MENSAJE_BLOQUEANTE_VENTANA_PC_MENSAJE), Convert.ToInt32(0), Mensaje);
+                    _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.MENSAJE_BLOQUEANTE_VENTANA_PC_MENSAJE), 0, Mensaje);
                     return true;
                 }
                 catch (Exception ex)
                 {
                     _ultimaOperacion = "DisplayPCMostrarMensajeBloqueanteEnPantalla";
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -477,15 +477,13 @@ namespace DorneRix
         //Metodos Display Azul
         public bool DisplayAzulMostrarTotalYCambio(string MensajeTotal, float Total, string MensajeCambio, float Cambio, string InicialesMoneda)
         {
-            string Total2 = "";
-            string Cambio2 = "";
-            Total2 = string.Format("{0:0.00}", Total);
-            Cambio2 = string.Format("{0:0.00}", Cambio);
+            string Total2 = string.Format("{0:0.00}", Total);
+            string Cambio2 = string.Format("{0:0.00}", Cambio);
             // Pads the change to the total's width so both currency initials land in the same
             // column. Example: Total 125.5 gives "125.50" and Cambio 4.5 gives "  4.50", so on
             // both lines the initials go at 52 + 6 * 11 = 118. A change wider than the total is
             // left unpadded.
-            Cambio2 = Cambio2.PadLeft(Total2.ToString().Length, ' ');
+            Cambio2 = Cambio2.PadLeft(Total2.Length, ' ');
             try
             {
                 
@@ -527,7 +525,7 @@ namespace DorneRix
                 }
                 catch (Exception ex)
                 {
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                 }
             }
             return (float)DoublePeso;
@@ -557,7 +555,7 @@ namespace DorneRix
                 }
                 catch (Exception ex)
                 {
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                 }
             }
         }
@@ -568,12 +566,12 @@ namespace DorneRix
                 try
                 {
                     _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.PARAMETROS_MENSAJE_BLOQUEANTE), Convert.ToInt32(ValoresScaleDIO_PARAMETROS_MENSAJE_BLOQUEANTE.TAMANYO_EN_VENTANA), LetterSize);
-                    _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.MENSAJE_BLOQUEANTE_VENTANA_PC_MENSAJE), Convert.ToInt32(0), Message);
+                    _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.MENSAJE_BLOQUEANTE_VENTANA_PC_MENSAJE), 0, Message);
                     _posScale.DirectIO(Convert.ToInt32(ScaleDIOCommand.MENSAJE_BLOQUEANTE_VENTANA_PC_VISIBLE), Convert.ToInt32(ValoresScaleDIO_MENSAJE_BLOQUEANTE_VENTANA_PC_VISIBLE.VISIBLE), null);
                 }
                 catch (Exception ex)
                 {
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                 }
             }
         }
@@ -630,22 +628,22 @@ namespace DorneRix
                 Brush TipoLetra = Brushes.Black;
                 Font Letra = new Font("Courier New", TamanyoFuente);
                 int Ancho = 432;
-                string strGadget = "";
+                string strTexto = "";
                 using (TextReader Documento = new StreamReader(Fichero, Encoding.Default))
                 {
-                    strGadget += Documento.ReadToEnd();
+                    strTexto += Documento.ReadToEnd();
                 }
                 Graphics g = Graphics.FromHwnd(IntPtr.Zero);
                 // Height is measured with wrapping at width 432 and rounded up, so long lines wrap
                 // onto extra rows instead of being cut.
-                float AltoFichero = g.MeasureString(strGadget, Letra, Ancho).Height;
+                float AltoFichero = g.MeasureString(strTexto, Letra, Ancho).Height;
                 g.Dispose();
 
                 Bitmap Impresion = new Bitmap(Ancho, Convert.ToInt32(Math.Ceiling(AltoFichero)), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 g = Graphics.FromImage(Impresion);
                 GraphicsUnit GU = GraphicsUnit.Pixel;
                 g.FillRectangle(Brushes.White, Impresion.GetBounds(ref GU));
-                g.DrawString(strGadget, Letra, TipoLetra, new Rectangle(new Point(0, 0), Impresion.Size));
+                g.DrawString(strTexto, Letra, TipoLetra, new Rectangle(new Point(0, 0), Impresion.Size));
                 g.Dispose();
                 Letra.Dispose();
                 // The source file is deleted before the bitmap is saved and printed, so if either
@@ -658,7 +656,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
                 return false;
             }
         }
@@ -676,7 +674,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
                 return false;
             }
         }
@@ -691,7 +689,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
             }
         }
 
@@ -707,7 +705,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
                 return false;
             }
         }
@@ -733,7 +731,7 @@ namespace DorneRix
                 {
                     if (HW.HardwarePath != null)
                     {
-                        ss = HW.ServiceObjectName.ToString();
+                        ss = HW.ServiceObjectName;
                         if (ss.ToUpper() == "DIBAL CASHDRAWER")
                         {
                             _myDevice = HW;
@@ -749,7 +747,7 @@ namespace DorneRix
                 {
                     try
                     {
-                        ss = _myDevice.ServiceObjectName.ToString();
+                        ss = _myDevice.ServiceObjectName;
                         if (ss.ToUpper() == "DIBAL CASHDRAWER")
                         {
                             _posDevice = (PosCommon)_posExplorer.CreateInstance(_myDevice);
@@ -763,7 +761,7 @@ namespace DorneRix
                     }
                     catch (Exception ex)
                     {
-                        _mensajeError = ex.Message.ToString();
+                        _mensajeError = ex.Message;
                     }
                     _posDevice = null;
                     _myDevice = null;
@@ -790,7 +788,7 @@ namespace DorneRix
                 }
                 catch (Exception ex)
                 {
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -813,7 +811,7 @@ namespace DorneRix
                 }
                 catch (Exception ex)
                 {
-                    _mensajeError = ex.Message.ToString();
+                    _mensajeError = ex.Message;
                     return false;
                 }
             }
@@ -842,7 +840,7 @@ namespace DorneRix
                     }
                     else if (d.EventNumber == 3)
                     {
-                        EnviaComportamientoArticulo(1);
+                        EnviaComportamientoArticulo((int)ValoresScaleDIO_VENTA_UNITARIOS_MODO.PESADO);
                         DisplayPCEnviarDescripcionArticulo("");
                         DisplayPCMostrarPrecioArticulo(0);
                     }
@@ -850,7 +848,7 @@ namespace DorneRix
             }
             catch (Exception ex)
             {
-                _mensajeError = ex.Message.ToString();
+                _mensajeError = ex.Message;
             }
         }
 
