@@ -29,7 +29,7 @@ namespace ZalbeTix
             catch (Exception ex)
             {
                 capturarExcepcio(ex);
-                return ""; ;
+                return "";
             }
         }
 
@@ -43,7 +43,7 @@ namespace ZalbeTix
             catch (Exception ex)
             {
                 capturarExcepcio(ex);
-                return ""; ;
+                return "";
             }
         }
 
@@ -82,7 +82,7 @@ namespace ZalbeTix
             TimeSpan span = (value - new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime());
 
             //return the total seconds (which is a UNIX timestamp)
-            return (double)span.TotalSeconds;
+            return span.TotalSeconds;
         }
 
         public static string GetMD5HashFromFile(string fileName)

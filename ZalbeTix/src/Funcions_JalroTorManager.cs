@@ -15,8 +15,6 @@ namespace ZalbeTix
 
             string[] rutaArr = rutaLocal.Split(Path.DirectorySeparatorChar);
 
-            string usuari = rutaArr[0];
-
             rutaArr[0] = null;
             rutaArr[1] = null;
             rutaArr[rutaArr.Length - 1] = null;
@@ -35,8 +33,6 @@ namespace ZalbeTix
             rutaLocal = rutaLocal.Replace(rutaTemp, String.Empty);
 
             string[] rutaArr = rutaLocal.Split(Path.DirectorySeparatorChar);
-
-            string usuari = rutaArr[0];
 
             rutaArr[0] = null;
             rutaArr[1] = null;

@@ -12,6 +12,7 @@ using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 using Comu;
+using ZalbeTix.Finestres;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 

@@ -11,6 +11,7 @@ using System.Text;
 using System.Windows.Forms;
 using Saraff.Twain;
 using ZalbeTix.Notificacions;
+using ZalbeTix.Finestres;
 using CefSharp.WinForms;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
@@ -210,10 +211,10 @@ namespace ZalbeTix.Classes
                     nomFitxer = nomFitxer.Substring(0, nomFitxer.Length - 21);
                 }
 
-                WebClient client2 = new WebClient();
+                WebClient clientInfoFitxer = new WebClient();
                 string rutaGuardarFitxer = Funcions.Base64Encode(rutaJalrotor + Path.AltDirectorySeparatorChar + nomFitxer);
                 string urlGuardarFitxer = Constants.urlApiv3 + @"/" + Constants.pluginAcces + "/obtenirInfoFitxer&u=" + Funcions.obtenirUsuariJalrotorRutaLocal(fullPath) + "&ps=" + Funcions.obtenirContrasenyaJalrotorRutaLocal(fullPath) + "&r=" + rutaGuardarFitxer + "&nomVenedor=" + Funcions.Base64Encode("") + "&codiVenedor=0";
-                string fitxerGuardar = client2.DownloadString(urlGuardarFitxer);
+                string fitxerGuardar = clientInfoFitxer.DownloadString(urlGuardarFitxer);
 
                 string[] valors = fitxerGuardar.Split('|');
                 int milisegonsCrear = 0;
@@ -719,13 +720,13 @@ namespace ZalbeTix.Classes
         void wcNotificacioEscaner_FrameLoadEnd(object sender, FrameLoadEndEventArgs e)
         {
             ChromiumWebBrowser wb = sender as ChromiumWebBrowser;
-            NotificacioFitxerEscanejat notificacionGuardar = ((NotificacioFitxerEscanejat)wb.Parent);
+            NotificacioFitxerEscanejat notificacioFitxerEscanejat = ((NotificacioFitxerEscanejat)wb.Parent);
 
             Document doc = new Document(PageSize.A4, 10, 10, 100, 0);
 
             String rutaTemp = Path.GetTempPath();
-            string timestamp2 = Funcions.GetTimestamp(DateTime.Now);
-            string nomFitxerTemporal = rutaTemp + "/" + timestamp2 + ".pdf";
+            string timestampPdf = Funcions.GetTimestamp(DateTime.Now);
+            string nomFitxerTemporal = rutaTemp + "/" + timestampPdf + ".pdf";
 
             PdfWriter.GetInstance(doc, new FileStream(nomFitxerTemporal, FileMode.Create));
             doc.Open();
@@ -744,7 +745,7 @@ namespace ZalbeTix.Classes
 
             doc.Close();
 
-            pujarFitxerEscanejat(nomFitxerTemporal, notificacionGuardar);
+            pujarFitxerEscanejat(nomFitxerTemporal, notificacioFitxerEscanejat);
         }
 
         private void _twain_AcquireCompleted(object sender, EventArgs e)

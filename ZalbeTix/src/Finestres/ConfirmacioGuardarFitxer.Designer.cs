@@ -1,4 +1,4 @@
-namespace ZalbeTix {
+namespace ZalbeTix.Finestres {
     partial class ConfirmacioGuardarFitxer {
         /// <summary>
         /// Required designer variable.

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using BridaRel;
 
-namespace ZalbeTix
+namespace ZalbeTix.Finestres
 {
     /// <summary>
     /// Asked before a save-back when the server copy changed after the file was opened.

@@ -12,7 +12,7 @@ namespace ZalbeTix.Utils
             timer.Enabled = true;
             timer.Start();
 
-            return timer as IDisposable;
+            return timer;
         }
 
         public static IDisposable SetTimeout(Action method, int delayInMilliseconds)
@@ -23,7 +23,7 @@ namespace ZalbeTix.Utils
             timer.Enabled = true;
             timer.Start();
 
-            return timer as IDisposable;
+            return timer;
         }
     }
 }
