@@ -68,11 +68,11 @@ namespace BridaRel
             else if (args.MethodName == "navegar")
             {
                 JSValue[] paramList = args.Arguments;
-                string url = paramList[0].ToString();
-                int targetE = Convert.ToInt32(paramList[1].ToString());
-                string settings = paramList[2].ToString();
+                string rutaNavegar = paramList[0].ToString();
+                int permisos = Convert.ToInt32(paramList[1].ToString());
+                string nomMostrar = paramList[2].ToString();
 
-                jalrotor.navegarAccesRapid(url, targetE, settings);
+                jalrotor.navegarAccesRapid(rutaNavegar, permisos, nomMostrar);
             }
         }
 

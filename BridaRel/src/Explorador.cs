@@ -106,15 +106,15 @@ namespace BridaRel
         {
             try
             {
-                String rutaManager = this.jalrotor.rutaManager + Path.DirectorySeparatorChar + "web" + Path.DirectorySeparatorChar + "index.html";
-                if (System.IO.File.Exists(rutaManager))
+                String rutaWeb = this.jalrotor.rutaManager + Path.DirectorySeparatorChar + "web" + Path.DirectorySeparatorChar + "index.html";
+                if (System.IO.File.Exists(rutaWeb))
                 {
-                    wcExplorador.Source = new Uri(rutaManager);
+                    wcExplorador.Source = new Uri(rutaWeb);
                     return true;
                 }
                 else
                 {
-                    MessageBox.Show("Error: No s'ha trobat la carpeta WEB, l'estic ananat a buscar a: " + rutaManager);
+                    MessageBox.Show("Error: No s'ha trobat la carpeta WEB, l'estic ananat a buscar a: " + rutaWeb);
                     return false;
                 }
             }
@@ -547,7 +547,7 @@ namespace BridaRel
                 try
                 {
                     JSValue[] parameters = args.Arguments;
-                    args.Result = (String)Traduccions.obtenirTraduccio(parameters[0].ToString());
+                    args.Result = Traduccions.obtenirTraduccio(parameters[0].ToString());
                 }
                 catch (Exception e)
                 {
@@ -586,7 +586,7 @@ namespace BridaRel
             }
             else if (args.MethodName == "obtenirNomFinestra")
             {
-                args.Result = (String)this.Text;
+                args.Result = this.Text;
             }
             else if (args.MethodName == "afegirElementPortapapers")
             {
@@ -604,7 +604,7 @@ namespace BridaRel
             {
                 try
                 {
-                    args.Result = (String)jalrotor.obtenirElementsPortapapers();
+                    args.Result = jalrotor.obtenirElementsPortapapers();
                 }
                 catch (Exception e)
                 {
@@ -638,7 +638,7 @@ namespace BridaRel
             {
                 try
                 {
-                    args.Result = (String)jalrotor.getAccioPortapapers();
+                    args.Result = jalrotor.getAccioPortapapers();
                 }
                 catch (Exception e)
                 {
@@ -663,7 +663,6 @@ namespace BridaRel
                 String urlInfoFitxer = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginAcces + "/obtenirInfoFitxer&u=" + jalrotor.usuariJalrotor + "&ps=" + jalrotor.contrasenyaJalrotor + "&r=" + rutaFitxerTrencat + "&nomVenedor=" + Funcions.Base64Encode(jalrotor.nomVenedor) + "&codiVenedor=" + jalrotor.codiVenedor;
                 String resultat = wc.DownloadString(urlInfoFitxer);
 
-                String rutaJalrotorFitxerLocal = rutaActual + "/" + objDades["nom"].ToString();
                 if (resultat != "-1")
                 {
                     // Open stream if format is correct
@@ -707,7 +706,7 @@ namespace BridaRel
                                 // afegim al pipe
                                 this.afegirFitxerObertPipe(Funcions.Base64Decode(rutaFitxerTrencat), Funcions.GetMD5HashFromFile(fitxerCarpetaTemporal).ToLower());
 
-                                System.Diagnostics.Process pTemporalObert = System.Diagnostics.Process.Start(fitxerCarpetaTemporal);
+                                System.Diagnostics.Process.Start(fitxerCarpetaTemporal);
                             }
                             else
                             {
@@ -851,8 +850,8 @@ namespace BridaRel
         {
             try
             {
-                double bytesIn = double.Parse(e.BytesReceived.ToString());
-                double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+                double bytesIn = e.BytesReceived;
+                double totalBytes = e.TotalBytesToReceive;
                 double percentage = bytesIn / totalBytes * 100;
                 Uri urlPath = new Uri((String)e.UserState);
                 String nomFitxer = Path.GetFileName(urlPath.LocalPath);
@@ -871,13 +870,11 @@ namespace BridaRel
 
             try
             {
-                String rutaTemp = Path.GetTempPath();
                 Uri urlPath = new Uri((String)e.UserState);
                 String nomFitxer = Path.GetFileName(urlPath.LocalPath);
 
                 // obtenim la ruta actual de l'jalrotor
-                String rutaActual = "";
-                rutaActual = this.rutaFitxerObrir;
+                String rutaActual = this.rutaFitxerObrir;
                 try
                 {
                     this.Invoke(new Action(() => {
@@ -924,8 +921,8 @@ namespace BridaRel
         {
             try
             {
-                double bytesIn = double.Parse(e.BytesReceived.ToString());
-                double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+                double bytesIn = e.BytesReceived;
+                double totalBytes = e.TotalBytesToReceive;
                 double percentage = bytesIn / totalBytes * 100;
                 Uri urlPath = new Uri((String)e.UserState);
                 String nomFitxer = Path.GetFileName(urlPath.LocalPath);
@@ -944,7 +941,6 @@ namespace BridaRel
 
             try
             {
-                String rutaTemp = Path.GetTempPath();                
                 Uri urlPath = new Uri((String)e.UserState);
                 String nomFitxer = Path.GetFileName(urlPath.LocalPath);
 

@@ -129,8 +129,8 @@ namespace BridaRel
 
         private void wcDescarrega_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            double bytesRebuts = double.Parse(e.BytesReceived.ToString());
-            double bytesTotals = double.Parse(e.TotalBytesToReceive.ToString());
+            double bytesRebuts = e.BytesReceived;
+            double bytesTotals = e.TotalBytesToReceive;
             if (bytesTotals <= 0)
             {
                 return;

@@ -79,7 +79,7 @@ namespace BridaRel
         public static Double ConvertToTimestamp(DateTime value)
         {
             TimeSpan span = (value - new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime());
-            return (double)span.TotalSeconds;
+            return span.TotalSeconds;
         }
         public static string GetMD5HashFromFile(string fileName)
         {
@@ -253,10 +253,10 @@ namespace BridaRel
             {
                 DateTime date = DateTime.Now;
                 string errLogText = date.ToString() + " | Data: " + exc.Data.ToString() + " - Message: " + exc.Message.ToString() + " - Source: " + exc.Source.ToString() + " - Stack trace: " + exc.StackTrace.ToString() + Environment.NewLine;
-                String PMDirectory = Path.GetTempPath() + Path.DirectorySeparatorChar + Constants.nomCarpetaTempJalrotor;
-                if (!Directory.Exists(PMDirectory))
+                String directoryPath = Path.GetTempPath() + Path.DirectorySeparatorChar + Constants.nomCarpetaTempJalrotor;
+                if (!Directory.Exists(directoryPath))
                 {
-                    Directory.CreateDirectory(PMDirectory);
+                    Directory.CreateDirectory(directoryPath);
                 }
                 String _filePath = Path.GetTempPath() + Path.DirectorySeparatorChar + Constants.nomCarpetaTempJalrotor + Path.DirectorySeparatorChar + "error_log.txt";
                 File.AppendAllText(_filePath, errLogText);
@@ -341,8 +341,8 @@ namespace BridaRel
 
         public static void arrancarSync()
         {
-            string pipePath = Constants.rutaManager + Path.DirectorySeparatorChar + "BridaRel Sync.exe";
-            Process.Start(pipePath);
+            string rutaSync = Constants.rutaManager + Path.DirectorySeparatorChar + "BridaRel Sync.exe";
+            Process.Start(rutaSync);
             Constants.connectatPipe = true;
         }
 
@@ -361,7 +361,7 @@ namespace BridaRel
                 {
                     string execPath = proc["ExecutablePath"].ToString();
                     String[] owner = new String[2];
-                    proc.InvokeMethod("GetOwner", (Object[])owner);
+                    proc.InvokeMethod("GetOwner", owner);
 
                     if (Path.GetFileName(execPath) == "BridaRel Sync.exe")
                     {
@@ -407,7 +407,7 @@ namespace BridaRel
                 {
                     string execPath = proc["ExecutablePath"].ToString();
                     String[] owner = new String[2];
-                    proc.InvokeMethod("GetOwner", (Object[])owner);
+                    proc.InvokeMethod("GetOwner", owner);
                     if (Path.GetFileName(execPath) == "BridaRel Sync.exe")
                     {
                         return true;

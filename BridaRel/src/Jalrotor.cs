@@ -551,10 +551,8 @@ namespace BridaRel
 
                 string url = Constants.urlApiv3 + Path.AltDirectorySeparatorChar + Constants.pluginUpdate + "/obtenirVersio&u=" + usuariJalrotor + "&ps=" + Uri.EscapeDataString(contrasenyaJalrotor) + "&ver=" + versioJalrotor + "&nomVenedor=" + Uri.EscapeDataString(Funcions.Base64Encode(nomVenedor)) + "&codiVenedor=" + codiVenedor;
                 WebClient wClient = new WebClient();
-                string versio = wClient.DownloadString(url);
+                string versioServidor = wClient.DownloadString(url);
 
-
-                var versioServidor = versio;
 
                 //Es comparen part a part, com a números: 1.0.0.10 és més nova que 1.0.0.9
                 int versioServidorNum = 0;

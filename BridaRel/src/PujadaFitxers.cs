@@ -372,8 +372,8 @@ namespace BridaRel
         {
             try
             {
-                Uri rutaLocalFitxerU = new Uri(rutaLocalCarpeta);
-                string nomCarpeta = Path.GetFileName(rutaLocalFitxerU.ToString());
+                Uri rutaLocalCarpetaU = new Uri(rutaLocalCarpeta);
+                string nomCarpeta = Path.GetFileName(rutaLocalCarpetaU.ToString());
 
                 if (Funcions.validarString(nomCarpeta))
                 {
