@@ -12,7 +12,6 @@ namespace BridaRel.Utils
         private Timer changeNotifier;
 
         private object lockThis = new object();
-        private object processChangesLock = new object();
 
         public FileSystemWatcher parentFolderWatcher = null;
         public FileSystemWatcher subfolderWatcher = null;

@@ -11,7 +11,6 @@ namespace ZalbeTix.Utils
         private Timer changeNotifier;
 
         private object lockThis = new object();
-        private object processChangesLock = new object();
 
         public FileSystemWatcher parentFolderWatcher = null;
         public FileSystemWatcher subfolderWatcher = null;
