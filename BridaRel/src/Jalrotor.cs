@@ -89,7 +89,7 @@ namespace BridaRel
         {
             Debug.Print("HE REBUT UN MISSATGE: " + message);
 
-            if (explorador != null)
+            if (explorador != null && explorador.IsHandleCreated)
             {
                 explorador.Invoke(new Action(() =>
                 {

@@ -300,6 +300,26 @@ namespace BridaRel.Tests
         }
 
         [Fact]
+        public void UnMissatgeDeLaSyncAUnExploradorQueEncaraNoTeFinestraNoAcabaElProces()
+        {
+            // navegar to another folder makes the new explorer before its window; the Sync's answer may arrive between.
+            FieldInfo camp = typeof(Jalrotor).GetField("explorador", BindingFlags.Instance | BindingFlags.NonPublic);
+            Explorador explorador = null;
+            manager.ALaUI(() => explorador = new Explorador(manager.jalrotor, "/sensefinestra", 2));
+            object anterior = camp.GetValue(manager.jalrotor);
+            camp.SetValue(manager.jalrotor, explorador);
+            try
+            {
+                manager.jalrotor.pipeClient_MessageReceived(Funcions.Base64Encode("/sensefinestra"));
+            }
+            finally
+            {
+                camp.SetValue(manager.jalrotor, anterior);
+                manager.ALaUI(explorador.Dispose);
+            }
+        }
+
+        [Fact]
         public void DescarregarDesaUnFitxerIUnaCarpetaComAZip()
         {
             Directory.CreateDirectory(manager.Servidor("baixades/Carpeta"));
