@@ -3,7 +3,8 @@
 // (Pagina.cs, shared with the CefSharp stand-in), raises DocumentReady and then the page's window.onload,
 // records every script it is asked to run in ScriptsExecutats, and keeps the global objects and the
 // methods bound on them: the page, or JSObject.Invoke, calls a bound handler.
-// A script error goes to ConsoleMessage, as the renderer's console would show it.
+// A script error goes to ConsoleMessage afterwards, through the control's messages, as the renderer's console
+// tells it: not inside the call that ran the script, and not at all before the control has a window.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -187,7 +188,7 @@ namespace Awesomium.Windows.Forms
         private void Error(string missatge)
         {
             ConsoleMessageEventHandler handler = ConsoleMessage;
-            if (handler != null) handler(this, new ConsoleMessageEventArgs { Message = missatge });
+            if (handler != null && IsHandleCreated) BeginInvoke(handler, this, new ConsoleMessageEventArgs { Message = missatge });
         }
 
         public JSObject CreateGlobalJavascriptObject(string name)

@@ -300,7 +300,7 @@ namespace BridaRel.Tests
         }
 
         [Fact]
-        public void UnMissatgeDeLaSyncAUnExploradorQueEncaraNoTeFinestraNoAcabaElProces()
+        public void UnMissatgeDeLaSyncOUnScriptAUnExploradorQueEncaraNoHaCarregatLaPaginaNoAcabaElProces()
         {
             // navegar to another folder makes the new explorer before its window; the Sync's answer may arrive between.
             FieldInfo camp = typeof(Jalrotor).GetField("explorador", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -311,6 +311,14 @@ namespace BridaRel.Tests
             try
             {
                 manager.jalrotor.pipeClient_MessageReceived(Funcions.Base64Encode("/sensefinestra"));
+                // A script that fails before the page has loaded, before or after the window exists: the console tells it once the page has loaded.
+                manager.ALaUI(() =>
+                {
+                    explorador.wcExplorador.ExecuteJavascript("obtenirRutaActual()");
+                    explorador.Show();
+                    explorador.wcExplorador.ExecuteJavascript("obtenirRutaActual()");
+                });
+                Manager.Esperar(() => Manager.Scripts(explorador.wcExplorador).Any(s => s.StartsWith("escriureConsola('obtenirRutaActual")));
             }
             finally
             {
@@ -330,7 +338,8 @@ namespace BridaRel.Tests
 
             manager.IniciarCrida(explorador, "descarregarFitxer", "{\"nom\":\"b.txt\",\"ext\":\"txt\",\"ruta\":\"/baixades\"}", "/baixades");
             Manager.Triar(fitxer);
-            Manager.Esperar(() => File.Exists(fitxer) && File.ReadAllText(fitxer) == "baixat");
+            Manager.Esperar(() => Manager.Scripts(explorador.wcExplorador).Any(s => s.StartsWith("acabarDescarregarFitxer('" + Funcions.Base64Encode("b.txt"))));
+            Assert.Equal("baixat", File.ReadAllText(fitxer));
 
             manager.IniciarCrida(explorador, "descarregarFitxer", "{\"nom\":\"Carpeta\",\"ruta\":\"/baixades\",\"es_carpeta\":1}", "/baixades");
             Manager.Triar(zip);
